@@ -122,8 +122,7 @@ namespace AlnoVex
                     // entry that the getter skips.
                     storeIpHost += "+" + d.formatString();
                 }
-                // The getter reads "RemoteDevices" and the setter writes "RemoteDevicesSetting".
-                storage["RemoteDevicesSetting"] = storeIpHost;
+                storage["RemoteDevices"] = storeIpHost;
             }
         }
 
