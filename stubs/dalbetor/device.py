@@ -3,7 +3,7 @@
 
 Answers 'A' with "DalbeTor"; takes speed bytes 97..111 (speed 1..15) and 112 (speed 0); after
 0xAA/0xAB/0xAC (slot 1/2/3) takes the header byte and the segment bytes up to a 0 byte. Every
-event is written as one line to the log. Reached as a serial port (a pty, linked at --link) and,
+event is written as one line to the log. Reached as a serial port (a pty, linked at each --link) and,
 with --tcp PORT, on 127.0.0.1:PORT for the Bluetooth stand-in.
 """
 import argparse, os, selectors, socket, sys, tty
@@ -48,7 +48,7 @@ class Device:
 
 def main():
     ap = argparse.ArgumentParser()
-    ap.add_argument("--link", required=True, help="path of the symlink to the pty")
+    ap.add_argument("--link", action="append", required=True, help="path of a symlink to the pty")
     ap.add_argument("--tcp", type=int, help="loopback TCP port")
     ap.add_argument("--log", required=True)
     a = ap.parse_args()
@@ -57,10 +57,11 @@ def main():
 
     master, slave = os.openpty()
     tty.setraw(slave)  # keeps the pty open and raw while no program has it open
-    os.makedirs(os.path.dirname(os.path.abspath(a.link)), exist_ok=True)
-    if os.path.lexists(a.link):
-        os.remove(a.link)
-    os.symlink(os.ttyname(slave), a.link)
+    for link in a.link:
+        os.makedirs(os.path.dirname(os.path.abspath(link)), exist_ok=True)
+        if os.path.lexists(link):
+            os.remove(link)
+        os.symlink(os.ttyname(slave), link)
     serial = Device("serial", lambda d: os.write(master, d), log)
     sel.register(master, selectors.EVENT_READ, lambda: serial.feed(os.read(master, 256)))
 
@@ -81,7 +82,7 @@ def main():
             sel.register(conn, selectors.EVENT_READ, read)
         sel.register(server, selectors.EVENT_READ, accept)
 
-    print("DalbeTor stand-in on", os.ttyname(slave), "as", a.link, file=sys.stderr, flush=True)
+    print("DalbeTor stand-in on", os.ttyname(slave), "as", *a.link, file=sys.stderr, flush=True)
     while True:
         for key, _ in sel.select():
             key.data()

@@ -134,16 +134,16 @@ namespace WelviTor
             string errMsg = "";
             switch(status)
             {
-                case ConnectionManager.ErrorStatus.CANT_OPEN_PORT:
+                case ConnectionManager.ErrorStatus.STATUS_PORT_OPEN_ISSUES:
                     errMsg = string.Format(Properties.Resources.CONNECTION_STATUS_PORT_OPEN_ISSUES, port);
                     break;
-                case ConnectionManager.ErrorStatus.CONNECTOR_UNAVAILABLE:
+                case ConnectionManager.ErrorStatus.STATUS_UNAVAILABLE:
                     errMsg = string.Format(Properties.Resources.CONNECTION_STATUS_UNAVAILABLE, port);
                     break;
-                case ConnectionManager.ErrorStatus.WRONG_CONTROL:
+                case ConnectionManager.ErrorStatus.STATUS_OK_CONTROL_RECOGNIZED:
                     errMsg = Properties.Resources.CONNECTION_STATUS_CONTROL_RECOGNIZED;
                     break;
-                case ConnectionManager.ErrorStatus.NO_ERROR:
+                case ConnectionManager.ErrorStatus.STATUS_OK_UNKNOWN:
                     errMsg = Properties.Resources.CONNECTION_OK;
                     break;
             }

@@ -80,9 +80,9 @@ namespace WelviTor
         private void openSequence_Click(object sender, EventArgs e)
         {
             string path = Application.ExecutablePath;           
-            int ind = path.LastIndexOf('\\');
+            int ind = path.LastIndexOfAny(new char[] { '\\', '/' });
             path = path.Substring(0, ind);
-            openSequenceFile.InitialDirectory = path + "\\data";
+            openSequenceFile.InitialDirectory = path + System.IO.Path.DirectorySeparatorChar + "data";
             if (this.openSequenceFile.ShowDialog() == DialogResult.OK)
             {
                 // loadSequence returns the pixel width of the loaded sequence. Setting the panel

@@ -396,7 +396,7 @@ namespace AlnoVex.connector
 
         public override ConnectionType getConnType()
         {
-            return ConnectionType.BluetoothNormal;
+            return ConnectionType.TYPE_UWP_CLASSIC;
         }
 
         public override bool supportsFlashing()

@@ -376,7 +376,7 @@ namespace AlnoVex.connector
 
         public override ConnectionType getConnType()
         {
-            return ConnectionType.BluetoothLowEnergy;
+            return ConnectionType.TYPE_UWP_LE;
         }
 
         public override bool supportsFlashing()

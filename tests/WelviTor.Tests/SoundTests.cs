@@ -9,7 +9,7 @@ namespace AlnoVex.Tests
         [Fact]
         public void LoudToneDrivesSpeedToMaxVibrationQuietToneToZero()
         {
-            StoredSettings.Init(new TestSettings());
+            StoredSettings.Init(new WelviTor.Properties.Settings());
             RecordingUI ui = new RecordingUI();
             StandIns.Tone(1000, 0.5);
             Sound sound = new Sound(ui, 20, 9);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -11,20 +10,6 @@ using AlnoVex.audio;
 
 namespace AlnoVex.Tests
 {
-    // The settings keys that StoredSettings reads.
-    public class TestSettings : ApplicationSettingsBase
-    {
-        [UserScopedSetting, DefaultSettingValue("")] public string SoundUpperSetting { get { return (string)this["SoundUpperSetting"]; } set { this["SoundUpperSetting"] = value; } }
-        [UserScopedSetting, DefaultSettingValue("")] public string SoundLowerSetting { get { return (string)this["SoundLowerSetting"]; } set { this["SoundLowerSetting"] = value; } }
-        [UserScopedSetting, DefaultSettingValue("")] public string RemoteDevices { get { return (string)this["RemoteDevices"]; } set { this["RemoteDevices"] = value; } }
-        [UserScopedSetting, DefaultSettingValue("")] public string LocalPassword { get { return (string)this["LocalPassword"]; } set { this["LocalPassword"] = value; } }
-        [UserScopedSetting, DefaultSettingValue("4711")] public string LocalPort { get { return (string)this["LocalPort"]; } set { this["LocalPort"] = value; } }
-        [UserScopedSetting, DefaultSettingValue("")] public string BluetoothDevice { get { return (string)this["BluetoothDevice"]; } set { this["BluetoothDevice"] = value; } }
-        [UserScopedSetting, DefaultSettingValue("0")] public int BluetoothType { get { return (int)this["BluetoothType"]; } set { this["BluetoothType"] = value; } }
-        [UserScopedSetting, DefaultSettingValue("")] public string Port { get { return (string)this["Port"]; } set { this["Port"] = value; } }
-        [UserScopedSetting, DefaultSettingValue("False")] public bool ShowComPorts { get { return (bool)this["ShowComPorts"]; } set { this["ShowComPorts"] = value; } }
-    }
-
     // Records what the library asks of the UI; flash bytes go on to the given manager, if any.
     public class RecordingUI : UICallBackInterface
     {

@@ -8,14 +8,14 @@ namespace AlnoVex.Tests
         [Fact]
         public void LimitsAndRemoteDevicesSurviveSaveAndLoad()
         {
-            StoredSettings saved = new StoredSettings(new TestSettings());
+            StoredSettings saved = new StoredSettings(new WelviTor.Properties.Settings());
             int[] upper = Enumerable.Range(60, 18).ToArray();
             saved.SoundUpper = upper;
             saved.SoundLower = Enumerable.Repeat(40, 18).ToArray();
             saved.IPConnectors = new[] { new IPConnector("Wohnzimmer", "127.0.0.1", 9, "geheim"), new IPConnector("Bad", "localhost", 10, "pw") }.ToList();
             saved.Save();
 
-            StoredSettings loaded = new StoredSettings(new TestSettings());
+            StoredSettings loaded = new StoredSettings(new WelviTor.Properties.Settings());
             Assert.Equal(upper, loaded.SoundUpper);
             Assert.Equal(Enumerable.Repeat(40, 18), loaded.SoundLower);
             Assert.Equal(new[] { "Wohnzimmer~127.0.0.1~9~geheim", "Bad~localhost~10~pw" },
@@ -25,7 +25,7 @@ namespace AlnoVex.Tests
         [Fact]
         public void LimitListsOfAnotherLengthFallBackToDefaults()
         {
-            TestSettings storage = new TestSettings();
+            WelviTor.Properties.Settings storage = new WelviTor.Properties.Settings();
             storage.SoundUpperSetting = "1;2;3;";
             storage.SoundLowerSetting = string.Concat(Enumerable.Repeat("x;", 17)) + "7;";
             StoredSettings s = new StoredSettings(storage);

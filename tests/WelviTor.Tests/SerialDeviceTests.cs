@@ -11,7 +11,7 @@ namespace AlnoVex.Tests
 
         ConnectionManager Manager(string folder, string pattern)
         {
-            StoredSettings.Init(new TestSettings());
+            StoredSettings.Init(new WelviTor.Properties.Settings());
             return new ConnectionManager((s, port, abort) => status.Add(s + " " + port + " " + abort), folder, pattern);
         }
 

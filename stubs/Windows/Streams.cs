@@ -1,0 +1,168 @@
+// Stand-in for the Windows streams, sockets and buffers that the Bluetooth connectors use
+// (Windows.Storage.Streams, Windows.Networking, Windows.Security.Cryptography, AsBuffer). A
+// StreamSocket is a TCP connection to the endpoint of the emulated device.
+using System;
+using System.IO;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using Windows.Storage.Streams;
+
+namespace Windows.Storage.Streams
+{
+    public interface IBuffer
+    {
+        byte[] Data { get; }
+    }
+
+    internal class Buffer : IBuffer
+    {
+        public byte[] Data { get; }
+
+        public Buffer(byte[] data)
+        {
+            Data = data;
+        }
+    }
+
+    public interface IInputStream { Stream Stream { get; } }
+    public interface IOutputStream { Stream Stream { get; } }
+
+    public enum InputStreamOptions { None, Partial }
+
+    public class DataWriter : IDisposable
+    {
+        private readonly Stream stream;
+        private readonly MemoryStream pending = new MemoryStream();
+
+        public DataWriter(IOutputStream output)
+        {
+            stream = output.Stream;
+        }
+
+        public void WriteByte(byte value)
+        {
+            lock (pending) pending.WriteByte(value);
+        }
+
+        // Sends what was written so far.
+        public Task<uint> StoreAsync()
+        {
+            lock (pending)
+            {
+                byte[] data = pending.ToArray();
+                pending.SetLength(0);
+                stream.Write(data, 0, data.Length);
+                return Task.FromResult((uint)data.Length);
+            }
+        }
+
+        public void Dispose() { }
+    }
+
+    public class DataReader : IDisposable
+    {
+        private readonly Stream stream;
+        private readonly MemoryStream loaded = new MemoryStream();
+        public InputStreamOptions InputStreamOptions { get; set; }
+
+        public DataReader(IInputStream input)
+        {
+            stream = input.Stream;
+        }
+
+        public uint UnconsumedBufferLength
+        {
+            get { lock (loaded) return (uint)loaded.Length; }
+        }
+
+        // Reads up to count bytes in the background; with Partial it ends after the first read.
+        public Task<uint> LoadAsync(uint count)
+        {
+            return Task.Run(() =>
+            {
+                byte[] buf = new byte[count];
+                int total = 0;
+                do
+                {
+                    int n = stream.Read(buf, 0, (int)count - total);
+                    if (n <= 0) break;
+                    lock (loaded) loaded.Write(buf, 0, n);
+                    total += n;
+                } while (total < count && InputStreamOptions != InputStreamOptions.Partial);
+                return (uint)total;
+            });
+        }
+
+        public string ReadString(uint length)
+        {
+            lock (loaded)
+            {
+                byte[] all = loaded.ToArray();
+                loaded.SetLength(0);
+                loaded.Write(all, (int)length, all.Length - (int)length);
+                return Encoding.UTF8.GetString(all, 0, (int)length);
+            }
+        }
+
+        public void Dispose() { }
+    }
+}
+
+namespace Windows.Networking
+{
+    public class HostName
+    {
+        public string RawName { get; }
+
+        public HostName(string name)
+        {
+            RawName = name;
+        }
+    }
+}
+
+namespace Windows.Networking.Sockets
+{
+    public class StreamSocket : IDisposable, IInputStream, IOutputStream
+    {
+        private TcpClient client;
+
+        public Stream Stream { get { return client.GetStream(); } }
+        public IInputStream InputStream { get { return this; } }
+        public IOutputStream OutputStream { get { return this; } }
+
+        public async Task ConnectAsync(HostName host, string serviceName)
+        {
+            client = new TcpClient();
+            await client.ConnectAsync(host.RawName, int.Parse(serviceName));
+        }
+
+        public void Dispose()
+        {
+            client?.Close();
+        }
+    }
+}
+
+namespace Windows.Security.Cryptography
+{
+    public static class CryptographicBuffer
+    {
+        public static void CopyToByteArray(IBuffer buffer, out byte[] value)
+        {
+            value = (byte[])buffer.Data.Clone();
+        }
+    }
+}
+
+namespace System.Runtime.InteropServices.WindowsRuntime
+{
+    public static class WindowsRuntimeBufferExtensions
+    {
+        public static IBuffer AsBuffer(this byte[] source)
+        {
+            return new global::Windows.Storage.Streams.Buffer(source);
+        }
+    }
+}

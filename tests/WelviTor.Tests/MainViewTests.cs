@@ -1,0 +1,246 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using AlnoVex;
+using AlnoVex.Tests;
+using Xunit;
+
+namespace WelviTor.Tests
+{
+    // The jobs run through MainView as Program.Main creates it, on the device and microphone stand-ins.
+    public class MainViewTests : IDisposable
+    {
+        MainView view;
+        int logged;
+
+        public MainViewTests()
+        {
+            logged = StandIns.DeviceLog(0).Count;
+            view = new MainView();
+            view.Show();
+        }
+
+        public void Dispose()
+        {
+            if (!view.IsDisposed)
+            {
+                view.Close();
+            }
+        }
+
+        static T Get<T>(object o, string field)
+        {
+            return (T)o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        static void Call(object o, string method, params object[] args)
+        {
+            o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+        }
+
+        static void Pump(int ms)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(ms);
+            while (DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        List<int> Speeds()
+        {
+            Pump(200);
+            return StandIns.DeviceLog(logged).Where(l => l.StartsWith("serial: speed")).Select(l => int.Parse(l.Split(' ').Last())).ToList();
+        }
+
+        string Status()
+        {
+            return Get<ToolTip>(view, "speedLabelToolTip").GetToolTip(Get<Panel>(view, "vibrationPanel"));
+        }
+
+        void Run(bool on)
+        {
+            Get<CheckBox>(view, "runner").Checked = on;
+        }
+
+        T Tab<T>(string tab, string content)
+        {
+            Get<TabControl>(view, "activeViewTab").SelectedTab = Get<TabPage>(view, tab);
+            return Get<T>(view, content);
+        }
+
+        // Opens the port list as the user does and picks the entry for the given name.
+        void SelectPort(Func<Connector, bool> pick)
+        {
+            ComboBox ports = Get<ComboBox>(view, "comSelector");
+            Call(view, "comSelector_DropDown", ports, EventArgs.Empty);
+            ports.SelectedItem = ports.Items.Cast<Connector>().Single(pick);
+        }
+
+        void ConnectDevice()
+        {
+            SelectPort(c => c.IsDetected());
+            Assert.Equal("DalbeTor erkannt.", Status());
+        }
+
+        // Clicks a button that opens a modal dialog, hands the dialog to the check and closes it.
+        void Modal(string click, Action<Form> check)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };
+            Exception failed = null;
+            timer.Tick += (s, e) =>
+            {
+                timer.Stop();
+                Form dialog = Application.OpenForms.Cast<Form>().Last();
+                try { check(dialog); } catch (Exception ex) { failed = ex; }
+                dialog.Close();
+            };
+            timer.Start();
+            Call(view, click, null, EventArgs.Empty);
+            if (failed != null) throw failed;
+        }
+
+        [Fact]
+        public void StartShowsTabsButtonsAndConnectionState()
+        {
+            Assert.Equal(new[] { "Manuell", "Muster", "Sequenz", "Geräusch" }, Get<TabControl>(view, "activeViewTab").TabPages.Cast<TabPage>().Select(t => t.Text));
+            Assert.Equal(new[] { "Start", "Über", "Optionen", "Bluetooth" }, new[] { "runner", "aboutButton", "options", "bluetoothButton" }.Select(b => Get<Control>(view, b).Text));
+            Assert.Matches("^Port .* kann nicht geöffnet werden.$", Status());
+            Assert.False(Get<ComboBox>(view, "comSelector").Visible);
+        }
+
+        [Fact]
+        public void ManualSliderSetsSpeedAndStopSendsZero()
+        {
+            ConnectDevice();
+            TrackBar slider = Get<TrackBar>(Tab<ManualTabContent>("manualTab", "manualTabContent"), "manualSpeed");
+            slider.Value = 3;
+            Run(true);
+            slider.Value = 7;
+            Run(false);
+            slider.Value = 9;
+            Assert.Equal(new[] { 3, 7, 0 }, Speeds());
+        }
+
+        [Fact]
+        public void PatternDrivesSpeedStepwise()
+        {
+            ConnectDevice();
+            PatternTabContent pattern = Tab<PatternTabContent>("patternTab", "patternTabContent");
+            Get<TrackBar>(pattern, "maxTrack").Value = 5;
+            Get<TrackBar>(pattern, "minTrack").Value = 3;
+            Get<CheckBox>(pattern, "stepUp").Checked = true;
+            Get<CheckBox>(pattern, "stepDown").Checked = true;
+            Run(true);
+            Pump(600);
+            Run(false);
+            Assert.Equal(new[] { 3, 4, 5, 4, 3 }, Speeds().Take(5));
+            Assert.Equal(0, Speeds().Last());
+        }
+
+        Sequence DrawSequence()
+        {
+            // The draw panel is 122 px high: 8 px a speed unit, 8 px a time unit.
+            Sequence sequence = Get<Sequence>(Tab<SequenceTabContent>("sequenceTab", "sequenceTabContent"), "sequence");
+            sequence.mouseDown(4, 100);
+            sequence.mouseMove(20, 68);
+            sequence.mouseUp();
+            return sequence;
+        }
+
+        [Fact]
+        public void DrawnSequencePlays()
+        {
+            ConnectDevice();
+            DrawSequence();
+            Run(true);
+            Pump(900);
+            Run(false);
+            Assert.Equal(new[] { 4, 0, 4 }, Speeds().Take(3));
+        }
+
+        [Fact]
+        public void SequenceIsWrittenToTheChosenSlot()
+        {
+            ConnectDevice();
+            DrawSequence();
+            Call(Get<SequenceTabContent>(view, "sequenceTabContent"), "toDevice3_Click", null, EventArgs.Empty);
+            Pump(200);
+            Assert.Equal(new[] { "serial: slot 3", "serial: header 0x11", "serial: segment 0x43", "serial: end of slot 3" },
+                StandIns.DeviceLog(logged).SkipWhile(l => l != "serial: slot 3"));
+        }
+
+        [Fact]
+        public void SoundDrivesSpeedAndLimitsAreDragged()
+        {
+            ConnectDevice();
+            SoundTabContent sound = Tab<SoundTabContent>("soundTab", "soundTabContent");
+            StandIns.Tone(1000, 0.5);
+            Run(true);
+            Pump(1500);
+            StandIns.Tone(1000, 0.0005);
+            Pump(1500);
+            Run(false);
+            Assert.Equal(15, Speeds().First());
+            Assert.Equal(0, Speeds().Last());
+
+            // Band 2 (80 Hz) starts at x 55; its upper limit 70 is drawn at y 127 - 70.
+            Panel panel = Get<Panel>(sound, "soundPanel");
+            int before = StoredSettings.INSTANCE.SoundUpper[2], lower = StoredSettings.INSTANCE.SoundLower[2];
+            Call(sound, "soundPanel_MouseDown", panel, new MouseEventArgs(MouseButtons.Left, 1, 60, 127 - before, 0));
+            Call(sound, "soundPanel_MouseMove", panel, new MouseEventArgs(MouseButtons.Left, 1, 60, 127 - before - 20, 0));
+            Call(sound, "soundPanel_MouseUp", panel, new MouseEventArgs(MouseButtons.Left, 1, 60, 127 - before - 20, 0));
+            Assert.Equal(before + 20, StoredSettings.INSTANCE.SoundUpper[2]);
+            Assert.Equal(lower, StoredSettings.INSTANCE.SoundLower[2]);
+        }
+
+        [Fact]
+        public void PortThatCannotBeUsedIsShownUnavailable()
+        {
+            File.WriteAllText("/dev/ttyUSB9", "");
+            try
+            {
+                SelectPort(c => c.ToString() == "/dev/ttyUSB9");
+                Assert.Equal("Das Gerät an /dev/ttyUSB9 ist nicht verfügbar.", Status());
+            }
+            finally
+            {
+                File.Delete("/dev/ttyUSB9");
+            }
+        }
+
+        [Fact]
+        public void OptionsShowComPortsAndKeepTheSetting()
+        {
+            StoredSettings.INSTANCE.ShowComPorts = false;
+            Modal("options_Click", dialog => Get<CheckBox>(dialog, "showComPorts").Checked = true);
+            Assert.True(Get<ComboBox>(view, "comSelector").Visible);
+            Assert.True(new Properties.Settings().ShowComPorts);
+        }
+
+        [Fact]
+        public void AboutDialogNamesTheProgram()
+        {
+            Modal("about_Click", dialog => Assert.Equal("Über WelviTor", dialog.Text));
+        }
+
+        [Fact]
+        public void ClosingStopsThePatternAndSendsZero()
+        {
+            ConnectDevice();
+            Tab<PatternTabContent>("patternTab", "patternTabContent");
+            Run(true);
+            Pump(300);
+            view.Close();
+            int count = Speeds().Count;
+            Pump(300);
+            Assert.Equal(count, Speeds().Count);
+            Assert.Equal(0, Speeds().Last());
+        }
+    }
+}
