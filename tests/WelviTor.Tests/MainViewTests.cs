@@ -88,21 +88,28 @@ namespace WelviTor.Tests
             Assert.Equal("DalbeTor erkannt.", Status());
         }
 
-        // Clicks a button that opens a modal dialog, hands the dialog to the check and closes it.
-        void Modal(string click, Action<Form> check)
+        // Clicks a button of the given control; once a dialog with the given title opens, hands it to the check and closes it.
+        static void Modal(object control, string click, string title, Action<Form> check)
         {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
             Exception failed = null;
+            bool seen = false;
             timer.Tick += (s, e) =>
             {
-                timer.Stop();
-                Form dialog = Application.OpenForms.Cast<Form>().Last();
-                try { check(dialog); } catch (Exception ex) { failed = ex; }
-                dialog.Close();
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == title);
+                if (dialog != null)
+                {
+                    timer.Stop();
+                    seen = true;
+                    try { check(dialog); } catch (Exception ex) { failed = ex; }
+                    dialog.Close();
+                }
             };
             timer.Start();
-            Call(view, click, null, EventArgs.Empty);
+            Call(control, click, null, EventArgs.Empty);
+            timer.Stop();
             if (failed != null) throw failed;
+            Assert.True(seen, title);
         }
 
         [Fact]
@@ -200,13 +207,16 @@ namespace WelviTor.Tests
         }
 
         [Fact]
-        public void PortThatCannotBeUsedIsShownUnavailable()
+        public void UnusablePortIsShownUnavailableAndFlashWriteFails()
         {
             File.WriteAllText("/dev/ttyUSB9", "");
             try
             {
                 SelectPort(c => c.ToString() == "/dev/ttyUSB9");
                 Assert.Equal("Das Gerät an /dev/ttyUSB9 ist nicht verfügbar.", Status());
+                DrawSequence();
+                Modal(Get<SequenceTabContent>(view, "sequenceTabContent"), "toDevice_Click", "Fehler beim Schreiben", dialog => { });
+                Assert.DoesNotContain(StandIns.DeviceLog(logged), l => l.Contains("slot"));
             }
             finally
             {
@@ -218,7 +228,7 @@ namespace WelviTor.Tests
         public void OptionsShowComPortsAndKeepTheSetting()
         {
             StoredSettings.INSTANCE.ShowComPorts = false;
-            Modal("options_Click", dialog => Get<CheckBox>(dialog, "showComPorts").Checked = true);
+            Modal(view, "options_Click", "Optionen", dialog => Get<CheckBox>(dialog, "showComPorts").Checked = true);
             Assert.True(Get<ComboBox>(view, "comSelector").Visible);
             Assert.True(new Properties.Settings().ShowComPorts);
         }
@@ -226,7 +236,7 @@ namespace WelviTor.Tests
         [Fact]
         public void AboutDialogNamesTheProgram()
         {
-            Modal("about_Click", dialog => Assert.Equal("Über WelviTor", dialog.Text));
+            Modal(view, "about_Click", "Über WelviTor", dialog => { });
         }
 
         [Fact]

@@ -198,7 +198,7 @@ namespace WelviTor
         {
             if (!connectionManager.writeFlash(p))
             {
-                MessageBox.Show(Properties.Resources.SEQUENCE_WRITE_ERROR, Properties.Resources.SEQUENCE_WRITE_TITLE, MessageBoxButtons.OK);
+                Invoke(new MethodInvoker(delegate { MessageBox.Show(Properties.Resources.SEQUENCE_WRITE_ERROR, Properties.Resources.SEQUENCE_WRITE_TITLE, MessageBoxButtons.OK); }));
                 return false;
             }
             return true;
