@@ -20,6 +20,7 @@ namespace WelviTor.Tests
         public MainViewTests()
         {
             logged = StandIns.DeviceLog(0).Count;
+            Properties.Settings.Default.BluetoothDevice = "";
             view = new MainView();
             view.Show();
         }
@@ -251,6 +252,60 @@ namespace WelviTor.Tests
             Pump(300);
             Assert.Equal(count, Speeds().Count);
             Assert.Equal(0, Speeds().Last());
+        }
+
+        List<string> Tcp()
+        {
+            Pump(300);
+            return StandIns.DeviceLog(logged).Where(l => l.StartsWith("tcp:")).ToList();
+        }
+
+        // Bluetooth button, device search, pick; then the manual slider and a write to slot 1.
+        void BluetoothDeviceConnectsAndIsDriven(string name)
+        {
+            Modal(view, "bluetoothButton_ClickAsync", "Bluetooth-Geräte", dialog =>
+            {
+                ListBox devices = Get<ListBox>(dialog, "devices");
+                devices.SelectedItem = devices.Items.Cast<object>().Single(d => d.ToString() == name);
+                dialog.DialogResult = DialogResult.OK;
+            });
+            for (int i = 0; i < 50 && Get<Button>(view, "bluetoothButton").Text != name; i++) Pump(100);
+            Assert.Equal(name, Get<Button>(view, "bluetoothButton").Text);
+            Assert.Equal("DalbeTor erkannt.", Status());
+            Assert.StartsWith("Bluetooth", StoredSettings.INSTANCE.BluetoothDevice);
+
+            TrackBar slider = Get<TrackBar>(Tab<ManualTabContent>("manualTab", "manualTabContent"), "manualSpeed");
+            slider.Value = 6;
+            Run(true);
+            Run(false);
+            DrawSequence();
+            Call(Get<SequenceTabContent>(view, "sequenceTabContent"), "toDevice_Click", null, EventArgs.Empty);
+            Assert.Equal(new[] { "tcp: ident", "tcp: speed 6", "tcp: speed 0", "tcp: slot 1", "tcp: header 0x11", "tcp: segment 0x43", "tcp: end of slot 1" }, Tcp());
+        }
+
+        [Fact]
+        public void BluetoothClassicDeviceConnectsAndIsDriven()
+        {
+            BluetoothDeviceConnectsAndIsDriven("DalbeTor Classic");
+        }
+
+        [Fact]
+        public void BluetoothLEDeviceConnectsAndIsDriven()
+        {
+            BluetoothDeviceConnectsAndIsDriven("DalbeTor LE");
+        }
+
+        [Fact]
+        public void BluetoothDeviceIsConnectedAgainAtStart()
+        {
+            view.Close();
+            StoredSettings.INSTANCE.BluetoothDevice = "BluetoothLE#dalbetor-le";
+            StoredSettings.INSTANCE.Save();
+            view = new MainView();
+            view.Show();
+            for (int i = 0; i < 50 && Get<Button>(view, "bluetoothButton").Text != "DalbeTor LE"; i++) Pump(100);
+            Assert.Equal("DalbeTor LE", Get<Button>(view, "bluetoothButton").Text);
+            Assert.Equal(new[] { "tcp: ident" }, Tcp());
         }
     }
 }
