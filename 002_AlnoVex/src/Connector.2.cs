@@ -249,8 +249,8 @@ namespace AlnoVex
     }
 
     /// <summary>
-    /// TCP link to a device. Every speed command is sent with the ASCII password bytes first, then
-    /// one speed byte.
+    /// TCP link to a device. Every speed command is sent as the length of the ASCII password, the
+    /// password bytes, then one speed byte.
     /// </summary>
     public class IPConnector : Connector
     {
@@ -312,8 +312,8 @@ namespace AlnoVex
         }
 
         /// <summary>
-        /// No rate limiting or acknowledgement; one write of the password followed by the speed
-        /// byte per call.
+        /// No rate limiting or acknowledgement; one write of the password length, the password and
+        /// the speed byte per call.
         /// </summary>
         public override bool setSpeed(int speed)
         {
@@ -321,6 +321,7 @@ namespace AlnoVex
             {
                 try
                 {
+                    stream.WriteByte((byte)passwordChars.Length);
                     stream.Write(passwordChars, 0, passwordChars.Length);
                     stream.WriteByte((byte)speed);
                     return true;

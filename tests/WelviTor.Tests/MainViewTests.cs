@@ -307,5 +307,26 @@ namespace WelviTor.Tests
             Assert.Equal("DalbeTor LE", Get<Button>(view, "bluetoothButton").Text);
             Assert.Equal(new[] { "tcp: ident" }, Tcp());
         }
+
+        [Fact]
+        public void RemoteSpeedArrivesThroughTheListenerWrongPasswordIsRefused()
+        {
+            ConnectDevice();
+            view.startListening(4712, "geheim");
+            Pump(300);
+            IPConnector wrong = new IPConnector("A", "127.0.0.1", 4712, "falsch");
+            Assert.True(wrong.connect());
+            wrong.setSpeed(9);
+            IPConnector remote = new IPConnector("A", "127.0.0.1", 4712, "geheim");
+            Assert.True(remote.connect());
+            remote.setSpeed(7);
+            Pump(100);
+            remote.setSpeed(4);
+            Assert.Equal(new[] { 7, 4 }, Speeds());
+
+            view.stopListening();
+            remote.setSpeed(11);
+            Assert.Equal(new[] { 7, 4 }, Speeds());
+        }
     }
 }

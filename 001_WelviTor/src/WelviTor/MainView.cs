@@ -369,7 +369,6 @@ namespace WelviTor
                     Socket connectionSocket = listenSocket.Accept();
 
                     Stream stream = new NetworkStream(connectionSocket, FileAccess.Read);
-                    stream.ReadTimeout = 20;
                     int recValue = 0;
                     while (recValue >= 0)
                     {
