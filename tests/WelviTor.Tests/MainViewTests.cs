@@ -75,17 +75,17 @@ namespace WelviTor.Tests
             return Get<T>(view, content);
         }
 
-        // Opens the port list as the user does and picks the entry for the given name.
-        void SelectPort(Func<Connector, bool> pick)
+        // Opens the port list as the user does; it selects the identified device, or the pick.
+        ComboBox OpenPortList()
         {
             ComboBox ports = Get<ComboBox>(view, "comSelector");
             Call(view, "comSelector_DropDown", ports, EventArgs.Empty);
-            ports.SelectedItem = ports.Items.Cast<Connector>().Single(pick);
+            return ports;
         }
 
         void ConnectDevice()
         {
-            SelectPort(c => c.IsDetected());
+            Assert.True(((Connector)OpenPortList().SelectedItem).IsDetected());
             Assert.Equal("DalbeTor erkannt.", Status());
         }
 
@@ -213,7 +213,8 @@ namespace WelviTor.Tests
             File.WriteAllText("/dev/ttyUSB9", "");
             try
             {
-                SelectPort(c => c.ToString() == "/dev/ttyUSB9");
+                ComboBox ports = OpenPortList();
+                ports.SelectedItem = ports.Items.Cast<Connector>().Single(c => c.ToString() == "/dev/ttyUSB9");
                 Assert.Equal("Das Gerät an /dev/ttyUSB9 ist nicht verfügbar.", Status());
                 DrawSequence();
                 Modal(Get<SequenceTabContent>(view, "sequenceTabContent"), "toDevice_Click", "Fehler beim Schreiben", dialog => { });

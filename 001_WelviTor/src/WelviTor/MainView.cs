@@ -259,7 +259,9 @@ namespace WelviTor
             comSelector.Items.Clear();
 
             int index = -1;
-            comSelector.Items.AddRange(connectionManager.updateComPorts(comSave,out index).ToArray());
+            List<Connector> ports = connectionManager.updateComPorts(comSave, out index);
+            comSelector.Items.AddRange(ports.ToArray());
+            comSelector.SelectedItem = ports[index];
         }
 
         private void activeViewTab_Selecting(object sender, TabControlCancelEventArgs e)
