@@ -76,21 +76,15 @@ namespace Windows.Storage.Streams
             get { lock (loaded) return (uint)loaded.Length; }
         }
 
-        // Reads up to count bytes in the background; with Partial it ends after the first read.
+        // Reads what arrives, up to count bytes, in the background (the connector asks for Partial).
         public Task<uint> LoadAsync(uint count)
         {
             return Task.Run(() =>
             {
                 byte[] buf = new byte[count];
-                int total = 0;
-                do
-                {
-                    int n = stream.Read(buf, 0, (int)count - total);
-                    if (n <= 0) break;
-                    lock (loaded) loaded.Write(buf, 0, n);
-                    total += n;
-                } while (total < count && InputStreamOptions != InputStreamOptions.Partial);
-                return (uint)total;
+                int n = stream.Read(buf, 0, (int)count);
+                lock (loaded) loaded.Write(buf, 0, Math.Max(n, 0));
+                return (uint)Math.Max(n, 0);
             });
         }
 

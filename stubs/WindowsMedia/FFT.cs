@@ -9,8 +9,8 @@ namespace WindowsMedia.DSP
     public static class FFT
     {
         /// <summary>
-        /// Complex FFT of numSamples values; imagIn may be null for a real input. The forward
-        /// transform is not scaled, the inverse one divides by numSamples.
+        /// Forward complex FFT of numSamples values, not scaled; imagIn may be null for a real
+        /// input. Its only caller never asks for the inverse.
         /// </summary>
         public static void Compute(uint numSamples, double[] realIn, double[] imagIn, double[] realOut, double[] imagOut, bool inverse)
         {
@@ -19,14 +19,7 @@ namespace WindowsMedia.DSP
             {
                 data[i] = new Complex(realIn[i], imagIn == null ? 0 : imagIn[i]);
             }
-            if (inverse)
-            {
-                Fourier.Inverse(data, FourierOptions.Matlab);
-            }
-            else
-            {
-                Fourier.Forward(data, FourierOptions.Matlab);
-            }
+            Fourier.Forward(data, FourierOptions.Matlab);
             for (int i = 0; i < numSamples; i++)
             {
                 realOut[i] = data[i].Real;

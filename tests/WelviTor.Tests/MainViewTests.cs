@@ -21,6 +21,8 @@ namespace WelviTor.Tests
         {
             logged = StandIns.DeviceLog(0).Count;
             Properties.Settings.Default.BluetoothDevice = "";
+            Properties.Settings.Default.SoundUpperSetting = "";
+            Properties.Settings.Default.SoundLowerSetting = "";
             view = new MainView();
             view.Show();
         }

@@ -9,7 +9,7 @@ namespace AlnoVex.Tests
         [Fact]
         public void LoudToneDrivesSpeedToMaxVibrationQuietToneToZero()
         {
-            StoredSettings.Init(new WelviTor.Properties.Settings());
+            StoredSettings.Init(new WelviTor.Properties.Settings { SoundUpperSetting = "", SoundLowerSetting = "" });
             RecordingUI ui = new RecordingUI();
             StandIns.Tone(1000, 0.5);
             Sound sound = new Sound(ui, 20, 9);
