@@ -344,11 +344,12 @@ namespace AlnoVex
         }
 
         /// <summary>
-        /// Uses the first address DNS returns and IPv4 sockets only. A failed connect is logged and
-        /// leaves stream null; resolution errors still propagate to the caller.
+        /// Ends the earlier connection first. Uses the first address DNS returns and IPv4 sockets
+        /// only. A failed connect is logged; resolution errors still propagate to the caller.
         /// </summary>
         private void initSocket()
         {
+            Close();
             passwordChars = Encoding.ASCII.GetBytes(password);
             Socket sender = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             IPEndPoint ipEndPoint = new IPEndPoint(Dns.GetHostAddresses(ipOrDNSName)[0], port);
@@ -356,7 +357,7 @@ namespace AlnoVex
             try
             {
                 sender.Connect(ipEndPoint);
-                stream = new NetworkStream(sender, System.IO.FileAccess.ReadWrite);
+                stream = new NetworkStream(sender, System.IO.FileAccess.ReadWrite, true);
             }
             catch (Exception ex)
             {

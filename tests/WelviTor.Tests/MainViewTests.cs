@@ -331,5 +331,41 @@ namespace WelviTor.Tests
             remote.setSpeed(11);
             Assert.Equal(new[] { 7, 4 }, Speeds());
         }
+
+        // Instance B in its own domain (the active connector is static): the saved device, connected as "Verbinden" does.
+        static void SavedRemoteDeviceSendsSpeed()
+        {
+            StoredSettings.INSTANCE = new StoredSettings(new Properties.Settings());
+            IPConnector saved = new IPConnector(("A~127.0.0.1~" + AppDomain.CurrentDomain.GetData("port") + "~geheim").Split('~'));
+            // The Options dialog is open a while before "Verbinden": the loaded device's connection outlives collections.
+            GC.Collect();
+            ConnectionManager manager = new ConnectionManager((status, port, abort) => { }, null, null);
+            manager.AddConnection(saved);
+            manager.SetSpeed(5);
+        }
+
+        [Fact]
+        public void SavedRemoteDeviceDrivesTheListenerAfterARestart()
+        {
+            ConnectDevice();
+            int port = Enumerable.Range(4713, 100).First(p =>
+            {
+                System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Any, p);
+                try { free.Start(); free.Stop(); return true; } catch { return false; }
+            });
+            view.startListening(port, "geheim");
+            Pump(300);
+            AppDomain instanceB = AppDomain.CreateDomain("B", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                instanceB.SetData("port", port);
+                instanceB.DoCallBack(SavedRemoteDeviceSendsSpeed);
+                Assert.Equal(new[] { 5 }, Speeds());
+            }
+            finally
+            {
+                AppDomain.Unload(instanceB);
+            }
+        }
     }
 }
