@@ -160,6 +160,11 @@ namespace WelviTor
             if (staticRef == null)
                 return;
             bool newStatus = runner.Checked;
+            //determine active tab and call methods accordenly
+            TabContent contentToUse = GetContentForActiveTab();
+
+            if (contentToUse != null)
+                contentToUse.changeRunning(newStatus);
             if (newStatus)
             {
                 runner.Text = stop;
@@ -169,11 +174,6 @@ namespace WelviTor
                 SetSpeed(0);
                 runner.Text = start;
             }
-            //determine active tab and call methods accordenly
-            TabContent contentToUse = GetContentForActiveTab();
-
-            if (contentToUse != null)
-                contentToUse.changeRunning(newStatus);
         }
 
         private void MainViewTab_SelectedIndexChanged(object sender, EventArgs e)
