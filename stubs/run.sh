@@ -15,15 +15,15 @@ export MIC_DIR=$STANDINS/mic
 export BLUETOOTH_DEVICES=${BLUETOOTH_DEVICES:-"Bluetooth#dalbetor-classic,DalbeTor Classic,127.0.0.1:$DALBETOR_TCP;BluetoothLE#dalbetor-le,DalbeTor LE,127.0.0.1:$DALBETOR_TCP"}
 mkdir -p "$MIC_DIR"
 pids=()
-trap 'kill "${pids[@]}" 2>/dev/null' EXIT
+trap 'kill "${pids[@]}" 2>/dev/null; wait' EXIT
 gcc -shared -fPIC -o "$STANDINS/ptyioctl.so" "$here/pty/ptyioctl.c" -ldl || exit 1
 python3 "$here/dalbetor/device.py" --link "$DALBETOR_PORTS/ttyDalbeTor" ${DALBETOR_DEV:+--link "$DALBETOR_DEV"} --tcp "$DALBETOR_TCP" --log "$DALBETOR_LOG" & pids+=($!)
 python3 "$here/mic/tone.py" "$MIC_DIR" & pids+=($!)
 if [ -z "${DISPLAY:-}" ]; then
-    Xvfb :97 -screen 0 1280x1024x24 -nolisten tcp >/dev/null 2>&1 & pids+=($!)
+    Xvfb :97 -noreset -screen 0 1280x1024x24 -nolisten tcp >/dev/null 2>&1 & pids+=($!)
     export DISPLAY=:97
 fi
-for i in $(seq 50); do [ -e "$MIC_DIR/asound.conf" ] && [ -e "$DALBETOR_PORTS/ttyDalbeTor" ] && break; sleep 0.1; done
+for i in $(seq 50); do [ -e "$MIC_DIR/asound.conf" ] && [ -e "$DALBETOR_PORTS/ttyDalbeTor" ] && [ -e "/tmp/.X11-unix/X${DISPLAY#*:}" ] && break; sleep 0.1; done
 export ALSA_CONFIG_PATH=/usr/share/alsa/alsa.conf:$MIC_DIR/asound.conf
 export LD_PRELOAD=$STANDINS/ptyioctl.so${LD_PRELOAD:+:$LD_PRELOAD}
 "$@"

@@ -3,12 +3,14 @@
 
 Writes DIR/asound.conf (use ALSA_CONFIG_PATH=/usr/share/alsa/alsa.conf:DIR/asound.conf) and feeds
 the FIFO DIR/mic.fifo with S16_LE mono 44100 Hz at real-time pace. The tone is read from the file
-DIR/tone ("<frequency Hz> <amplitude 0..1>") before every 10 ms chunk, so it can change while
-running. The FIFO is opened again whenever the reader goes away.
+DIR/tone ("<frequency Hz> <amplitude 0..1>") before every chunk, so it can change while running. A
+chunk is the 1024 frames the program reads at a time, written at once, so that no read gets only a
+part. The FIFO holds 8 KiB (93 ms) of sound at most and is opened again whenever the reader goes
+away.
 """
-import math, os, struct, sys, time
+import fcntl, math, os, struct, sys, time
 
-RATE, CHUNK = 44100, 441
+RATE, CHUNK = 44100, 1024
 CONF = """pcm.mic {
   type file
   slave.pcm { type multi; slaves.a { pcm { type null } channels 1 } bindings.0 { slave a; channel 0 } }
@@ -39,6 +41,7 @@ def main():
     while True:
         try:
             with open(fifo, "wb", buffering=0) as out:
+                fcntl.fcntl(out, fcntl.F_SETPIPE_SZ, 8192)
                 start, sent = time.monotonic(), 0
                 while True:
                     freq, amp = tone(control)

@@ -49,6 +49,16 @@ namespace AlnoVex.Tests
             }
         }
 
+        // Runs the check again after each wait until it holds or ten seconds have passed: a busy machine is slow.
+        public static void Eventually(Action check, Action wait)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(10); ; wait())
+            {
+                try { check(); return; }
+                catch (Exception) { if (DateTime.Now > end) throw; }
+            }
+        }
+
         public static void Tone(double hz, double amplitude)
         {
             File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("MIC_DIR"), "tone"), string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1}", hz, amplitude));

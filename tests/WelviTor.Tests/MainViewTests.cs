@@ -55,9 +55,13 @@ namespace WelviTor.Tests
             }
         }
 
+        static void Eventually(Action check)
+        {
+            StandIns.Eventually(check, () => Pump(50));
+        }
+
         List<int> Speeds()
         {
-            Pump(200);
             return StandIns.DeviceLog(logged).Where(l => l.StartsWith("serial: speed")).Select(l => int.Parse(l.Split(' ').Last())).ToList();
         }
 
@@ -134,7 +138,7 @@ namespace WelviTor.Tests
             slider.Value = 7;
             Run(false);
             slider.Value = 9;
-            Assert.Equal(new[] { 3, 7, 0 }, Speeds());
+            Eventually(() => Assert.Equal(new[] { 3, 7, 0 }, Speeds()));
         }
 
         [Fact]
@@ -147,10 +151,9 @@ namespace WelviTor.Tests
             Get<CheckBox>(pattern, "stepUp").Checked = true;
             Get<CheckBox>(pattern, "stepDown").Checked = true;
             Run(true);
-            Pump(600);
+            Eventually(() => Assert.Equal(new[] { 3, 4, 5, 4, 3 }, Speeds().Take(5)));
             Run(false);
-            Assert.Equal(new[] { 3, 4, 5, 4, 3 }, Speeds().Take(5));
-            Assert.Equal(0, Speeds().Last());
+            Eventually(() => Assert.Equal(0, Speeds().Last()));
         }
 
         Sequence DrawSequence()
@@ -169,9 +172,8 @@ namespace WelviTor.Tests
             ConnectDevice();
             DrawSequence();
             Run(true);
-            Pump(900);
+            Eventually(() => Assert.Equal(new[] { 4, 0, 4 }, Speeds().Take(3)));
             Run(false);
-            Assert.Equal(new[] { 4, 0, 4 }, Speeds().Take(3));
         }
 
         [Fact]
@@ -180,9 +182,8 @@ namespace WelviTor.Tests
             ConnectDevice();
             DrawSequence();
             Call(Get<SequenceTabContent>(view, "sequenceTabContent"), "toDevice3_Click", null, EventArgs.Empty);
-            Pump(200);
-            Assert.Equal(new[] { "serial: slot 3", "serial: header 0x11", "serial: segment 0x43", "serial: end of slot 3" },
-                StandIns.DeviceLog(logged).SkipWhile(l => l != "serial: slot 3"));
+            Eventually(() => Assert.Equal(new[] { "serial: slot 3", "serial: header 0x11", "serial: segment 0x43", "serial: end of slot 3" },
+                StandIns.DeviceLog(logged).SkipWhile(l => l != "serial: slot 3")));
         }
 
         [Fact]
@@ -192,12 +193,10 @@ namespace WelviTor.Tests
             SoundTabContent sound = Tab<SoundTabContent>("soundTab", "soundTabContent");
             StandIns.Tone(1000, 0.5);
             Run(true);
-            Pump(1500);
+            Eventually(() => Assert.Equal(15, Speeds().First()));
             StandIns.Tone(1000, 0.0005);
-            Pump(1500);
+            Eventually(() => Assert.Equal(0, Speeds().Last()));
             Run(false);
-            Assert.Equal(15, Speeds().First());
-            Assert.Equal(0, Speeds().Last());
 
             // Band 2 (80 Hz) starts at x 55; its upper limit 70 is drawn at y 127 - 70.
             Panel panel = Get<Panel>(sound, "soundPanel");
@@ -249,17 +248,16 @@ namespace WelviTor.Tests
             ConnectDevice();
             Tab<PatternTabContent>("patternTab", "patternTabContent");
             Run(true);
-            Pump(300);
+            Eventually(() => Assert.NotEmpty(Speeds()));
             view.Close();
+            Eventually(() => Assert.Equal(0, Speeds().Last()));
             int count = Speeds().Count;
             Pump(300);
             Assert.Equal(count, Speeds().Count);
-            Assert.Equal(0, Speeds().Last());
         }
 
         List<string> Tcp()
         {
-            Pump(300);
             return StandIns.DeviceLog(logged).Where(l => l.StartsWith("tcp:")).ToList();
         }
 
@@ -283,7 +281,7 @@ namespace WelviTor.Tests
             Run(false);
             DrawSequence();
             Call(Get<SequenceTabContent>(view, "sequenceTabContent"), "toDevice_Click", null, EventArgs.Empty);
-            Assert.Equal(new[] { "tcp: ident", "tcp: speed 6", "tcp: speed 0", "tcp: slot 1", "tcp: header 0x11", "tcp: segment 0x43", "tcp: end of slot 1" }, Tcp());
+            Eventually(() => Assert.Equal(new[] { "tcp: ident", "tcp: speed 6", "tcp: speed 0", "tcp: slot 1", "tcp: header 0x11", "tcp: segment 0x43", "tcp: end of slot 1" }, Tcp()));
         }
 
         [Fact]
@@ -308,7 +306,7 @@ namespace WelviTor.Tests
             view.Show();
             for (int i = 0; i < 50 && Get<Button>(view, "bluetoothButton").Text != "DalbeTor LE"; i++) Pump(100);
             Assert.Equal("DalbeTor LE", Get<Button>(view, "bluetoothButton").Text);
-            Assert.Equal(new[] { "tcp: ident" }, Tcp());
+            Eventually(() => Assert.Equal(new[] { "tcp: ident" }, Tcp()));
         }
 
         [Fact]
@@ -325,10 +323,11 @@ namespace WelviTor.Tests
             remote.setSpeed(7);
             Pump(100);
             remote.setSpeed(4);
-            Assert.Equal(new[] { 7, 4 }, Speeds());
+            Eventually(() => Assert.Equal(new[] { 7, 4 }, Speeds()));
 
             view.stopListening();
             remote.setSpeed(11);
+            Pump(300);
             Assert.Equal(new[] { 7, 4 }, Speeds());
         }
 
@@ -360,7 +359,7 @@ namespace WelviTor.Tests
             {
                 instanceB.SetData("port", port);
                 instanceB.DoCallBack(SavedRemoteDeviceSendsSpeed);
-                Assert.Equal(new[] { 5 }, Speeds());
+                Eventually(() => Assert.Equal(new[] { 5 }, Speeds()));
             }
             finally
             {

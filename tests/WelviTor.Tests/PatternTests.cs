@@ -20,9 +20,8 @@ namespace AlnoVex.Tests
             p.SetMinMax(2, 6);
             List<int> speeds = new List<int>();
             p.playIntervall(v => { lock (speeds) speeds.Add(v); });
-            Thread.Sleep(400);
+            StandIns.Eventually(() => Assert.True(speeds.Count >= 4), () => Thread.Sleep(50));
             p.stop();
-            Assert.True(speeds.Count >= 4);
             Assert.Equal(new[] { 2, 6, 2, 6 }, speeds.Take(4));
         }
 

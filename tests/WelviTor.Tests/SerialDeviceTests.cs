@@ -46,11 +46,10 @@ namespace AlnoVex.Tests
             Assert.Equal(new byte[] { 0xab, 0x31, 0x33, 0x01, 0x52, 0x00 }, ui.flash.ToArray());
             Assert.Equal(5, ui.progress);
             cm.CloseActive();
-            System.Threading.Thread.Sleep(200);
 
-            Assert.Equal(new[] { "serial: ident", "serial: speed 5", "serial: speed 15", "serial: slot 2", "serial: header 0x31",
+            StandIns.Eventually(() => Assert.Equal(new[] { "serial: ident", "serial: speed 5", "serial: speed 15", "serial: slot 2", "serial: header 0x31",
                 "serial: segment 0x33", "serial: segment 0x01", "serial: segment 0x52", "serial: end of slot 2", "serial: speed 0" },
-                StandIns.DeviceLog(logged));
+                StandIns.DeviceLog(logged)), () => System.Threading.Thread.Sleep(50));
         }
 
         [Fact]

@@ -18,11 +18,9 @@ namespace AlnoVex.Tests
             sound.Start();
             try
             {
-                Thread.Sleep(1500);
-                Assert.Equal(9, ui.LastSpeed());
+                StandIns.Eventually(() => Assert.Equal(9, ui.LastSpeed()), () => Thread.Sleep(50));
                 StandIns.Tone(1000, 0.0005);
-                Thread.Sleep(1500);
-                Assert.Equal(0, ui.LastSpeed());
+                StandIns.Eventually(() => Assert.Equal(0, ui.LastSpeed()), () => Thread.Sleep(50));
             }
             finally
             {
