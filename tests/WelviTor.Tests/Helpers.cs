@@ -49,10 +49,10 @@ namespace AlnoVex.Tests
             }
         }
 
-        // Runs the check again after each wait until it holds or ten seconds have passed: a busy machine is slow.
-        public static void Eventually(Action check, Action wait)
+        // Runs the check again after each wait (50 ms if none is given) until it holds or ten seconds have passed: a busy machine is slow.
+        public static void Eventually(Action check, Action wait = null)
         {
-            for (DateTime end = DateTime.Now.AddSeconds(10); ; wait())
+            for (DateTime end = DateTime.Now.AddSeconds(10); ; (wait ?? (() => Thread.Sleep(50)))())
             {
                 try { check(); return; }
                 catch (Exception) { if (DateTime.Now > end) throw; }

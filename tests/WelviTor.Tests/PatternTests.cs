@@ -20,7 +20,7 @@ namespace AlnoVex.Tests
             p.SetMinMax(2, 6);
             List<int> speeds = new List<int>();
             p.playIntervall(v => { lock (speeds) speeds.Add(v); });
-            StandIns.Eventually(() => Assert.True(speeds.Count >= 4), () => Thread.Sleep(50));
+            StandIns.Eventually(() => Assert.True(speeds.Count >= 4));
             p.stop();
             Assert.Equal(new[] { 2, 6, 2, 6 }, speeds.Take(4));
         }

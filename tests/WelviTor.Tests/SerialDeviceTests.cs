@@ -49,7 +49,7 @@ namespace AlnoVex.Tests
 
             StandIns.Eventually(() => Assert.Equal(new[] { "serial: ident", "serial: speed 5", "serial: speed 15", "serial: slot 2", "serial: header 0x31",
                 "serial: segment 0x33", "serial: segment 0x01", "serial: segment 0x52", "serial: end of slot 2", "serial: speed 0" },
-                StandIns.DeviceLog(logged)), () => System.Threading.Thread.Sleep(50));
+                StandIns.DeviceLog(logged)));
         }
 
         [Fact]

@@ -18,9 +18,9 @@ namespace AlnoVex.Tests
             sound.Start();
             try
             {
-                StandIns.Eventually(() => Assert.Equal(9, ui.LastSpeed()), () => Thread.Sleep(50));
+                StandIns.Eventually(() => Assert.Equal(9, ui.LastSpeed()));
                 StandIns.Tone(1000, 0.0005);
-                StandIns.Eventually(() => Assert.Equal(0, ui.LastSpeed()), () => Thread.Sleep(50));
+                StandIns.Eventually(() => Assert.Equal(0, ui.LastSpeed()));
             }
             finally
             {
