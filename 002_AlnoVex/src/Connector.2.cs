@@ -180,6 +180,7 @@ namespace AlnoVex
         /// </summary>
         public override bool setSpeed(int speed)
         {
+            int previous = getSpeed();
             if (base.setSpeed(speed))
             {
                 if (disabled)
@@ -209,6 +210,8 @@ namespace AlnoVex
                 catch (Exception ex)
                 {
                     Console.WriteLine("Could not set speed " + speed + " : " + ex.Message);
+                    // Not sent: the same speed may be tried again.
+                    base.setSpeed(previous);
                     return false;
                 }
             }
@@ -270,12 +273,12 @@ namespace AlnoVex
 
         /// <summary>
         /// Expects the layout written by formatString(): name, host, port, password, separated by
-        /// '~'. Parsing the port as Int16 throws for values above 32767.
+        /// '~'.
         /// </summary>
         public IPConnector(String[] serialized) : base(serialized[0])
         {
             ipOrDNSName = serialized[1];
-            port = Int16.Parse(serialized[2]);
+            port = Int32.Parse(serialized[2]);
             password = serialized[3];
             // Connects during construction, so loading saved devices opens their sockets straight
             // away.
@@ -298,7 +301,7 @@ namespace AlnoVex
             try
             {
                 initSocket();
-                return true;
+                return stream != null;
             }
             catch (Exception)
             {
@@ -317,6 +320,7 @@ namespace AlnoVex
         /// </summary>
         public override bool setSpeed(int speed)
         {
+            int previous = getSpeed();
             if (base.setSpeed(speed))
             {
                 try
@@ -329,6 +333,8 @@ namespace AlnoVex
                 catch (Exception ex)
                 {
                     Console.WriteLine("Could not set speed " + speed + " : " + ex.Message);
+                    // Not sent: the same speed may be tried again.
+                    base.setSpeed(previous);
                     return false;
                 }
             }
@@ -345,11 +351,13 @@ namespace AlnoVex
 
         /// <summary>
         /// Ends the earlier connection first. Uses the first address DNS returns and IPv4 sockets
-        /// only. A failed connect is logged; resolution errors still propagate to the caller.
+        /// only. A failed connect is logged and leaves stream null; resolution errors still
+        /// propagate to the caller.
         /// </summary>
         private void initSocket()
         {
             Close();
+            stream = null;
             passwordChars = Encoding.ASCII.GetBytes(password);
             Socket sender = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             IPEndPoint ipEndPoint = new IPEndPoint(Dns.GetHostAddresses(ipOrDNSName)[0], port);
@@ -361,6 +369,7 @@ namespace AlnoVex
             }
             catch (Exception ex)
             {
+                sender.Close();
                 Console.WriteLine(ex.Message);
                 Console.WriteLine(ex.StackTrace);
             }

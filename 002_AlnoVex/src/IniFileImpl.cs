@@ -38,11 +38,11 @@ namespace AlnoVex
             StreamReader sReader = new StreamReader(fname);
             String line = sReader.ReadLine();
             // Trim() returns a new string that is discarded here, so lines are matched untrimmed.
-            // A section header must start at column 0.
-            line.Trim();
-            // The loop ends when the stream reaches its end. Each section reader consumes its own
-            // lines and returns the next header line, or null.
-            while (!sReader.EndOfStream)
+            // A section header must start at column 0. An empty file has no first line.
+            line?.Trim();
+            // The loop ends when no line is left, so a header on the last line is read too. Each
+            // section reader consumes its own lines and returns the next header line, or null.
+            while (line != null)
             {
                 if (line.StartsWith("["))
                 {

@@ -14,7 +14,7 @@ namespace AlnoVex
         public Point[] sequenceValue;
         private int pixelsPerTimepart = 8;
         private Point mDown;
-        private int selectedRect;
+        private int selectedRect = -1;
         private bool running;
         private int sequenceNo;
         private int height;

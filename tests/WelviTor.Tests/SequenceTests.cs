@@ -51,6 +51,18 @@ namespace AlnoVex.Tests
             Assert.Equal(5, ui.duration);
             Assert.Equal(new[] { 5, 1, 0 }, new[] { s.getSegmentSpeed(0), s.getSegmentSpeed(1), s.getSegmentSpeed(2) });
             Assert.Equal(new[] { 24, 16, 8 }, new[] { s.getSegmentX(0), s.getSegmentX(1), s.getSegmentX(2) });
+
+            // An empty file holds no sequence.
+            File.WriteAllText(file, "");
+            Assert.Equal(s.getWidth() + 3, s.loadSequence(file));
+        }
+
+        [Fact]
+        public void DragWithoutPressChangesNothing()
+        {
+            Sequence s = new Sequence(400, 150, new RecordingUI());
+            s.mouseMove(50, 10);
+            Assert.Equal(new[] { 8, 0 }, new[] { s.getSegmentX(0), s.getSegmentSpeed(0) });
         }
 
         [Fact]

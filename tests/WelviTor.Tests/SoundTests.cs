@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Threading;
 using AlnoVex.audio;
 using Xunit;
@@ -26,6 +27,19 @@ namespace AlnoVex.Tests
             {
                 sound.stop();
             }
+        }
+
+        [Fact]
+        public void LoudestBandBetweenItsLimitsSetsTheSpeed()
+        {
+            StoredSettings.Init(new WelviTor.Properties.Settings { SoundUpperSetting = "", SoundLowerSetting = "" });
+            RecordingUI ui = new RecordingUI();
+            Sound sound = new Sound(ui, 20, 15);
+            // Limits 50..70; each tick first lowers a level by 4: 68 gives 10 of 15, 61 gives 5.
+            sound.meterDataCopy[3] = 68;
+            sound.meterDataCopy[9] = 61;
+            typeof(Sound).GetMethod("TimerCallback", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sound, new object[] { null });
+            Assert.Equal(new[] { 10 }, ui.speeds);
         }
     }
 }

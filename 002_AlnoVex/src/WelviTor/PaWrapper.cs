@@ -11,6 +11,9 @@ namespace WelviTor
     {
         private static PaWrapper_iface native = new PaWrapper_linux();
 
+        // PortAudio's error code for a stream that is not running.
+        public const int paStreamIsStopped = -9983;
+
         public enum PaSampleFormat : ulong
         {
             paInt16 = 0x08

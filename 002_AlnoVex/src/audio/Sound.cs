@@ -166,6 +166,12 @@ namespace AlnoVex.audio
                 Console.WriteLine("Err " + PaWrapper.Pa_GetErrorText(val));
 
                 int val2 = PaWrapper.Pa_StartStream(stream);
+                // A stream that did not open or start is closed again, and no animation runs.
+                if (val < 0 || val2 < 0)
+                {
+                    stop();
+                    return;
+                }
                 
                 // Period of the animation timer in milliseconds.
                 delay = 10;
@@ -191,9 +197,9 @@ namespace AlnoVex.audio
                 if (stream != IntPtr.Zero){
                     int retVal = PaWrapper.Pa_StopStream(stream);
                     Console.WriteLine("Stop: " + PaWrapper.Pa_GetErrorText(retVal));
-                    // Stopping is retried every 20 ms until PortAudio reports success; only then
-                    // is the stream closed.
-                    while (retVal != 0) {
+                    // Stopping is retried every 20 ms until PortAudio reports success, or that the
+                    // stream is not running (it failed to start); only then is the stream closed.
+                    while (retVal != 0 && retVal != PaWrapper.paStreamIsStopped) {
                         Thread.Sleep(20);
                         retVal = PaWrapper.Pa_StopStream(stream);
                         Console.WriteLine("Stop: " + PaWrapper.Pa_GetErrorText(retVal));
@@ -248,9 +254,8 @@ namespace AlnoVex.audio
                             double difx = bar - limitl;
                             diff = limitu - limitl;
                             iscaled = (int)((difx / diff) * (DRAW_X_OFF)); 
-                            // Bands are combined with a bitwise OR, so the result stays within
-                            // 0..15, e.g. 5 | 8 = 13.
-                            bars |= iscaled;
+                            // The loudest band sets the speed, e.g. 5 and 8 give 8.
+                            bars = Math.Max(bars, iscaled);
                         }else {
                             bars = 15;
                         }
@@ -310,9 +315,9 @@ namespace AlnoVex.audio
                         v = (short)(v + (samples[count] << 8));
                         count++;
                     }
-                    // For two channels the second sample of each frame is skipped, so only the
-                    // first channel is analysed.
-                    if (paDevice.maxInputChannels > 1)
+                    // The other samples of each frame are skipped, so only the first channel is
+                    // analysed.
+                    for (int c = 1; c < paDevice.maxInputChannels; c++)
                     {
                         count++;
                         if (sampleBits > 8)
