@@ -1,5 +1,5 @@
-// Stand-in for the Windows Bluetooth APIs (RFCOMM service and GATT of an LE device). Both lead to
-// the TCP endpoint that BLUETOOTH_DEVICES names for the device (see Enumeration.cs): RFCOMM through
+// Stand-in for the Windows Bluetooth APIs (RFCOMM service of a paired device and GATT of an LE
+// device). Both lead to the TCP endpoint that BLUETOOTH_DEVICES names for the device (see Enumeration.cs): RFCOMM through
 // a StreamSocket, GATT as the DalbeTor service 0000abf0 whose characteristic 0000abf1 writes to the
 // connection and 0000abf2 notifies what arrives from it.
 using System;
@@ -19,9 +19,10 @@ namespace Windows.Devices.Bluetooth
 {
     public enum BluetoothCacheMode { Cached, Uncached }
 
-    public class BluetoothLEDevice
+    public class BluetoothLEDevice : IDisposable
     {
         private readonly string endpoint;
+        private readonly List<TcpClient> connections = new List<TcpClient>();
 
         private BluetoothLEDevice(string endpoint)
         {
@@ -42,6 +43,7 @@ namespace Windows.Devices.Bluetooth
                 try
                 {
                     TcpClient client = new TcpClient(hostPort[0], int.Parse(hostPort[1]));
+                    lock (connections) connections.Add(client);
                     return new GattDeviceServicesResult(GattCommunicationStatus.Success, new[] { new GattDeviceService(client.GetStream()) });
                 }
                 catch (SocketException)
@@ -49,6 +51,12 @@ namespace Windows.Devices.Bluetooth
                     return new GattDeviceServicesResult(GattCommunicationStatus.Unreachable, new GattDeviceService[0]);
                 }
             });
+        }
+
+        // Ends the GATT session: the connections of its services are closed.
+        public void Dispose()
+        {
+            lock (connections) connections.ForEach(c => c.Close());
         }
     }
 }
@@ -63,7 +71,7 @@ namespace Windows.Devices.Bluetooth.Rfcomm
         public static Task<RfcommDeviceService> FromIdAsync(string id)
         {
             DeviceInformation info = DeviceInformation.Known().FirstOrDefault(d => d.Id == id && id.StartsWith("Bluetooth#"));
-            if (info == null)
+            if (info == null || !info.Pairing.IsPaired)
             {
                 return Task.FromResult<RfcommDeviceService>(null);
             }
@@ -117,7 +125,7 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
                         notify.Notify(buf.Take(n).ToArray());
                     }
                 }
-                catch (IOException) { }
+                catch (Exception) { }
             }) { IsBackground = true }.Start();
         }
 

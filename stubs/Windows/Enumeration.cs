@@ -2,7 +2,8 @@
 // namespaces that WelviTor names. The Bluetooth devices that exist come from the environment
 // variable BLUETOOTH_DEVICES: entries "id,name,host:port" separated by ';', where the id starts
 // with "Bluetooth#" (classic, RFCOMM) or "BluetoothLE#" (LE, GATT) and host:port is where the
-// device is reached over TCP (the DalbeTor device stand-in).
+// device is reached over TCP (the DalbeTor device stand-in). A classic device pairs when asked for
+// its PIN and given one; until then it offers no RFCOMM service.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,8 +15,9 @@ namespace Windows.Devices.Enumeration
     {
         public string Id { get; private set; }
         public string Name { get; private set; }
-        public DeviceInformationPairing Pairing { get; } = new DeviceInformationPairing();
+        public DeviceInformationPairing Pairing { get; private set; }
         internal string Endpoint;
+        internal static HashSet<string> Paired = new HashSet<string>();
 
         internal static List<DeviceInformation> Known()
         {
@@ -23,7 +25,7 @@ namespace Windows.Devices.Enumeration
             foreach (string entry in (Environment.GetEnvironmentVariable("BLUETOOTH_DEVICES") ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] f = entry.Split(',');
-                list.Add(new DeviceInformation { Id = f[0], Name = f[1], Endpoint = f[2] });
+                list.Add(new DeviceInformation { Id = f[0], Name = f[1], Endpoint = f[2], Pairing = new DeviceInformationPairing(f[0]) });
             }
             return list;
         }
@@ -46,35 +48,55 @@ namespace Windows.Devices.Enumeration
 
     public class DeviceInformationPairing
     {
-        public bool IsPaired { get; internal set; }
+        private readonly string id;
+        public bool IsPaired { get { lock (DeviceInformation.Paired) return DeviceInformation.Paired.Contains(id); } }
         public DeviceInformationCustomPairing Custom { get; }
 
-        public DeviceInformationPairing()
+        internal DeviceInformationPairing(string id)
         {
-            Custom = new DeviceInformationCustomPairing(this);
+            this.id = id;
+            Custom = new DeviceInformationCustomPairing(id);
         }
     }
 
     public class DeviceInformationCustomPairing
     {
-        private readonly DeviceInformationPairing pairing;
+        private readonly string id;
+        public event Windows.Foundation.TypedEventHandler<DeviceInformationCustomPairing, DevicePairingRequestedEventArgs> PairingRequested;
 
-        internal DeviceInformationCustomPairing(DeviceInformationPairing pairing)
+        internal DeviceInformationCustomPairing(string id)
         {
-            this.pairing = pairing;
+            this.id = id;
         }
 
+        // The device asks for a PIN: pairing succeeds when the caller allows that kind and its
+        // PairingRequested handler accepts with a PIN.
         public Task<bool> PairAsync(DevicePairingKinds kinds, DevicePairingProtectionLevel level)
         {
-            pairing.IsPaired = true;
-            return Task.FromResult(true);
+            DevicePairingRequestedEventArgs args = new DevicePairingRequestedEventArgs(DevicePairingKinds.ProvidePin);
+            if ((kinds & DevicePairingKinds.ProvidePin) != 0)
+            {
+                PairingRequested?.Invoke(this, args);
+            }
+            if (args.Pin != null)
+            {
+                lock (DeviceInformation.Paired) DeviceInformation.Paired.Add(id);
+            }
+            return Task.FromResult(args.Pin != null);
         }
     }
 
     public class DevicePairingRequestedEventArgs
     {
         public DevicePairingKinds PairingKind { get; }
-        public void Accept(string pin) { }
+        internal string Pin;
+
+        internal DevicePairingRequestedEventArgs(DevicePairingKinds kind)
+        {
+            PairingKind = kind;
+        }
+
+        public void Accept(string pin) { Pin = pin; }
         public Windows.Foundation.Deferral GetDeferral() { return new Windows.Foundation.Deferral(); }
     }
 

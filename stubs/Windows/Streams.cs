@@ -6,6 +6,7 @@ using System.IO;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
+using Windows.Foundation;
 using Windows.Storage.Streams;
 
 namespace Windows.Storage.Streams
@@ -64,6 +65,7 @@ namespace Windows.Storage.Streams
     {
         private readonly Stream stream;
         private readonly MemoryStream loaded = new MemoryStream();
+        private AsyncOperation<uint> pending;
         public InputStreamOptions InputStreamOptions { get; set; }
 
         public DataReader(IInputStream input)
@@ -77,15 +79,21 @@ namespace Windows.Storage.Streams
         }
 
         // Reads what arrives, up to count bytes, in the background (the connector asks for Partial).
-        public Task<uint> LoadAsync(uint count)
+        // One load at a time: another one while it is pending throws, as the Windows reader does.
+        public AsyncOperation<uint> LoadAsync(uint count)
         {
-            return Task.Run(() =>
+            if (pending != null && pending.Status == AsyncStatus.Started)
+            {
+                throw new InvalidOperationException("A method was called at an unexpected time.");
+            }
+            pending = new AsyncOperation<uint>(Task.Run(() =>
             {
                 byte[] buf = new byte[count];
                 int n = stream.Read(buf, 0, (int)count);
                 lock (loaded) loaded.Write(buf, 0, Math.Max(n, 0));
                 return (uint)Math.Max(n, 0);
-            });
+            }));
+            return pending;
         }
 
         public string ReadString(uint length)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -171,6 +172,14 @@ namespace WelviTor.Tests
         {
             ConnectDevice();
             DrawSequence();
+            // Painted from the panel's baseline also when only a part of it is repainted: speed 4 at 32 px above it.
+            SequenceTabContent content = Get<SequenceTabContent>(view, "sequenceTabContent");
+            Panel panel = Get<Panel>(content, "sequenceDrawPanel");
+            using (Bitmap painted = new Bitmap(panel.Width, panel.Height))
+            {
+                using (Graphics g = Graphics.FromImage(painted)) content.paint(g, new Rectangle(0, 0, 40, 30));
+                Assert.Equal(Color.Black.ToArgb(), painted.GetPixel(12, panel.Height - 2 - 32).ToArgb());
+            }
             Run(true);
             Eventually(() => Assert.Equal(new[] { 4, 0, 4 }, Speeds().Take(3)));
             Run(false);
@@ -261,8 +270,8 @@ namespace WelviTor.Tests
             return StandIns.DeviceLog(logged).Where(l => l.StartsWith("tcp:")).ToList();
         }
 
-        // Bluetooth button, device search, pick; then the manual slider and a write to slot 1.
-        void BluetoothDeviceConnectsAndIsDriven(string name)
+        // Bluetooth button, device search, pick.
+        void PickBluetoothDevice(string name)
         {
             Modal(view, "bluetoothButton_ClickAsync", "Bluetooth-Geräte", dialog =>
             {
@@ -270,6 +279,12 @@ namespace WelviTor.Tests
                 devices.SelectedItem = devices.Items.Cast<object>().Single(d => d.ToString() == name);
                 dialog.DialogResult = DialogResult.OK;
             });
+        }
+
+        // The pick; then the manual slider and a write to slot 1.
+        void BluetoothDeviceConnectsAndIsDriven(string name)
+        {
+            PickBluetoothDevice(name);
             for (int i = 0; i < 50 && Get<Button>(view, "bluetoothButton").Text != name; i++) Pump(100);
             Assert.Equal(name, Get<Button>(view, "bluetoothButton").Text);
             Assert.Equal("DalbeTor erkannt.", Status());
@@ -297,6 +312,31 @@ namespace WelviTor.Tests
         }
 
         [Fact]
+        public void UnreachableBluetoothDeviceLeavesTheProgramRunning()
+        {
+            string devices = Environment.GetEnvironmentVariable("BLUETOOTH_DEVICES");
+            System.Net.Sockets.TcpListener closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            closed.Start();
+            closed.Stop();
+            Environment.SetEnvironmentVariable("BLUETOOTH_DEVICES", "Bluetooth#fort,Fort,127.0.0.1:" + ((System.Net.IPEndPoint)closed.LocalEndpoint).Port);
+            Exception thrown = null;
+            ThreadExceptionEventHandler record = (s, e) => thrown = e.Exception;
+            Application.ThreadException += record;
+            try
+            {
+                PickBluetoothDevice("Fort");
+                Pump(1000);
+                Assert.Null(thrown);
+                Assert.Equal("Bluetooth", Get<Button>(view, "bluetoothButton").Text);
+            }
+            finally
+            {
+                Application.ThreadException -= record;
+                Environment.SetEnvironmentVariable("BLUETOOTH_DEVICES", devices);
+            }
+        }
+
+        [Fact]
         public void BluetoothDeviceIsConnectedAgainAtStart()
         {
             view.Close();
@@ -313,12 +353,15 @@ namespace WelviTor.Tests
         public void RemoteSpeedArrivesThroughTheListenerWrongPasswordIsRefused()
         {
             ConnectDevice();
+            // Nothing listens yet: connecting and the speed fail, and the same speed goes out once connected.
+            IPConnector remote = new IPConnector("A", "127.0.0.1", 4712, "geheim");
+            Assert.False(remote.connect());
+            Assert.False(remote.setSpeed(7));
             view.startListening(4712, "geheim");
             Pump(300);
             IPConnector wrong = new IPConnector("A", "127.0.0.1", 4712, "falsch");
             Assert.True(wrong.connect());
             wrong.setSpeed(9);
-            IPConnector remote = new IPConnector("A", "127.0.0.1", 4712, "geheim");
             Assert.True(remote.connect());
             remote.setSpeed(7);
             Pump(100);

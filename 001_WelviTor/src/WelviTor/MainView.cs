@@ -102,7 +102,7 @@ namespace WelviTor
                 h = speedTicks[i] * gHeight / 15;
                 gp.AddLine(gx, gy, gx, gHeight - h);
                 gx++;
-                gy = gHeight - speedTicks[i];
+                gy = gHeight - h;
             }
 
             byte currentSpeed = connectionManager.GetSpeed();
@@ -113,6 +113,8 @@ namespace WelviTor
             gp.AddLine(gx, gy, gx, gHeight);
 
             g.FillPath(Brushes.Chartreuse, gp);
+            gp.Dispose();
+            g.Dispose();
         }
 
 
@@ -316,6 +318,7 @@ namespace WelviTor
             activeViewTab_Deselected(null, null);
             SetSpeed(0);
             runner.Text = start;
+            runner.Checked = false;
             //settings construct if not present
             if (sett == null)
             {
@@ -360,15 +363,25 @@ namespace WelviTor
 
             IPEndPoint serverInfo = new IPEndPoint(IPAddress.Any, portValue);
 
-            listenSocket.Bind(serverInfo);
+            try
+            {
+                listenSocket.Bind(serverInfo);
+            }
+            catch (SocketException)
+            {
+                //port in use: no listening
+                listenSocket.Close();
+                return;
+            }
             byte[] asciibase = Encoding.ASCII.GetBytes(passwordString);
             listenSocket.Listen(1);
             while (ipRunning)
             {
                 byte[] asciiData = null;
+                Socket connectionSocket = null;
                 try
                 {
-                    Socket connectionSocket = listenSocket.Accept();
+                    connectionSocket = listenSocket.Accept();
 
                     Stream stream = new NetworkStream(connectionSocket, FileAccess.Read);
                     int recValue = 0;
@@ -417,7 +430,11 @@ namespace WelviTor
                     connectionSocket.Close();
 
                 }
-                catch (Exception e) { }
+                catch (Exception e)
+                {
+                    if (connectionSocket != null)
+                        connectionSocket.Close();
+                }
             }
 
         }
@@ -429,8 +446,10 @@ namespace WelviTor
 
         private void internetControlCheckBox_CheckedChanged(object sender, EventArgs e)
         {
-            startListening(int.Parse(StoredSettings.INSTANCE.LocalPort), StoredSettings.INSTANCE.LocalPassword);
-            stopListening();
+            if (((CheckBox)sender).Checked)
+                startListening(int.Parse(StoredSettings.INSTANCE.LocalPort), StoredSettings.INSTANCE.LocalPassword);
+            else
+                stopListening();
         }
 
         public bool connectorSupportsFlashing()
@@ -461,7 +480,14 @@ namespace WelviTor
                 StoredSettings.INSTANCE.BluetoothDevice = dev.Id;
                 StoredSettings.INSTANCE.Save();
 
-                await LoadConnetion(dev.Id);
+                try
+                {
+                    await LoadConnetion(dev.Id);
+                }
+                catch (Exception ex)
+                {
+
+                }
             }
         }
 

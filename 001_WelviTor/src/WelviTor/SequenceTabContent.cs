@@ -166,9 +166,9 @@ namespace WelviTor
                 int i = 0;
                 bool red = false;
                 int lastX = i;
-                // Y is flipped because screen y grows downward. With a clip height of 102 the
+                // Y is flipped because screen y grows downward. With a panel height of 102 the
                 // baseline is 100, so a segment value of 30 is drawn at y 70.
-                int height = clipRect.Height - 2;
+                int height = this.sequenceDrawPanel.Height - 2;
                 for (i = 0; i < count; i++)
                 {
                     int segmentY = this.sequence.getSegmentY(i);
@@ -187,7 +187,7 @@ namespace WelviTor
                     red = !red;
                     lastX += segmentX;
                 }
-                graphic.DrawRectangle(Pens.Black, 0, 0, this.Width + 2, this.Height - 1);
+                graphic.DrawRectangle(Pens.Black, 0, 0, this.sequenceDrawPanel.Width - 1, this.sequenceDrawPanel.Height - 1);
             }
         }
 

@@ -55,7 +55,10 @@ namespace WelviTor
         public override void RefreshView()
         {
             this.Render(this.offScreenDC);
-            this.soundPanel.CreateGraphics().DrawImageUnscaled(this.offScreenBmp, 0, 0);
+            using (Graphics panelGraphics = this.soundPanel.CreateGraphics())
+            {
+                panelGraphics.DrawImageUnscaled(this.offScreenBmp, 0, 0);
+            }
         }
 
         public void Render(Graphics g)
@@ -264,6 +267,15 @@ namespace WelviTor
             if (disposing && (this.components != null))
             {
                 this.components.Dispose();
+            }
+            if (disposing)
+            {
+                this.offScreenDC.Dispose();
+                this.offScreenBmp.Dispose();
+                this.backgroundBmp.Dispose();
+                this.bar.Dispose();
+                this.trackRed.Dispose();
+                this.trackGreen.Dispose();
             }
             base.Dispose(disposing);
         }

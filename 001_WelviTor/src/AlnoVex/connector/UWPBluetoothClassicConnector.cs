@@ -90,8 +90,8 @@ namespace AlnoVex.connector
 
 
 
-            // Also reached when comService is null, in which case no connection was made but the
-            // base connect still runs.
+            // Also reached when comService is null, in which case no connection was made and the
+            // base connect reports false, since valid() needs the writer.
             return base.connect();
 
 
@@ -129,6 +129,7 @@ namespace AlnoVex.connector
         }
 
         private string currentdataread = "";
+        private Windows.Foundation.AsyncOperation<uint> pendingLoad;
 
 
         /// <summary>
@@ -186,10 +187,12 @@ namespace AlnoVex.connector
                                 var a = di.Pairing;
                                 // Pairing is attempted only for devices that are not yet paired,
                                 // and its result is not checked; service lookup follows either
-                                // way.
+                                // way. The device asks for its PIN, which the handler provides.
                                 if (!a.IsPaired)
                                 {
-                                    var result = await a.Custom.PairAsync(Windows.Devices.Enumeration.DevicePairingKinds.ShowPinAndConfirm, Windows.Devices.Enumeration.DevicePairingProtectionLevel.Encryption);
+                                    a.Custom.PairingRequested += PairingRequestedHandler;
+                                    var result = await a.Custom.PairAsync(Windows.Devices.Enumeration.DevicePairingKinds.ProvidePin, Windows.Devices.Enumeration.DevicePairingProtectionLevel.Encryption);
+                                    a.Custom.PairingRequested -= PairingRequestedHandler;
                                 }
 
                                 var RemoteService = await RfcommDeviceService.FromIdAsync(di.Id);
@@ -235,7 +238,7 @@ namespace AlnoVex.connector
 
         public override bool valid()
         {
-            return socket != null;
+            return socket != null && dataWriter != null;
         }
 
         public override bool writeFlash(byte value)
@@ -296,14 +299,17 @@ namespace AlnoVex.connector
 
                 // The key byte is sent without a newline, unlike Write.
                 System.Threading.Thread.Sleep(60);
+                // A reply that came after an earlier read had ended is dropped first.
+                dataReader.ReadString(dataReader.UnconsumedBufferLength);
                 dataWriter.WriteByte((byte)key);
                 dataWriter.StoreAsync();
                 System.Threading.Thread.Sleep(500);
 
             }
             // The reply is read after a fixed 500 ms wait and holds at most what arrived by then,
-            // up to 10 bytes requested. The read also runs when socket is null.
-            dataReader.LoadAsync(10);
+            // up to 10 bytes requested. The read also runs when socket is null. A load that an
+            // earlier read left pending takes this reply, as the reader allows one load at a time.
+            if (pendingLoad == null || pendingLoad.Status != Windows.Foundation.AsyncStatus.Started) pendingLoad = dataReader.LoadAsync(10);
             System.Threading.Thread.Sleep(500);
             return dataReader.ReadString(dataReader.UnconsumedBufferLength);
         
@@ -391,6 +397,11 @@ namespace AlnoVex.connector
                 {
 
                 }
+                // Cleared so that valid() and IsDetected() report the closed connection.
+                socket = null;
+                dataWriter = null;
+                dataReader = null;
+                pendingLoad = null;
             }
         }
 

@@ -51,13 +51,13 @@ namespace AlnoVex.connector
             // may still be null.
             if (subscribedForNotifications)
             {
+                // The handler leaves the old characteristic even when the device is lost and the
+                // write below fails, so that the next characteristic gets it again.
+                readCharacteristic.ValueChanged -= Characteristic_ValueChanged;
+                subscribedForNotifications = false;
                 // Clear the CCCD on the remote device so it stops sending notifications
                 var result = await readCharacteristic.WriteClientCharacteristicConfigurationDescriptorAsync(
                         GattClientCharacteristicConfigurationDescriptorValue.None);
-                if (result == GattCommunicationStatus.Success)
-                {
-                    subscribedForNotifications = false;
-                }
             }
             // Always reports true, even when the CCCD write fails, so callers cannot tell whether
             // notifications were stopped.
@@ -99,6 +99,7 @@ namespace AlnoVex.connector
             // Drops any earlier notification subscription before a new device object replaces the
             // old one.
             var status = await ClearBluetoothLEDeviceAsync();
+            bluetoothLeDevice?.Dispose();
 
             try
             {
@@ -367,6 +368,7 @@ namespace AlnoVex.connector
                 // but not awaited.
                 setSpeed(0);
                 ClearBluetoothLEDeviceAsync();
+                bluetoothLeDevice?.Dispose();
             }
             catch
             {
