@@ -351,8 +351,7 @@ namespace AlnoVex
 
         /// <summary>
         /// Ends the earlier connection first. Uses the first address DNS returns and IPv4 sockets
-        /// only. A failed connect is logged and leaves stream null; resolution errors still
-        /// propagate to the caller.
+        /// only. A failed resolution or connect is logged and leaves stream null.
         /// </summary>
         private void initSocket()
         {
@@ -360,10 +359,10 @@ namespace AlnoVex
             stream = null;
             passwordChars = Encoding.ASCII.GetBytes(password);
             Socket sender = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            IPEndPoint ipEndPoint = new IPEndPoint(Dns.GetHostAddresses(ipOrDNSName)[0], port);
 
             try
             {
+                IPEndPoint ipEndPoint = new IPEndPoint(Dns.GetHostAddresses(ipOrDNSName)[0], port);
                 sender.Connect(ipEndPoint);
                 stream = new NetworkStream(sender, System.IO.FileAccess.ReadWrite, true);
             }

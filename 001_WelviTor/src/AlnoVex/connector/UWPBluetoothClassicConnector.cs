@@ -347,6 +347,7 @@ namespace AlnoVex.connector
 
         public override bool setSpeed(int speed)
         {
+            int previous = getSpeed();
             if (base.setSpeed(speed))
             {
 
@@ -369,6 +370,8 @@ namespace AlnoVex.connector
                 catch (Exception exp)
                 {
                     Console.WriteLine("Could not set speed " + speed + " : " + exp.Message);
+                    // Not sent: the same speed may be tried again.
+                    base.setSpeed(previous);
                     return false;
                 }
 

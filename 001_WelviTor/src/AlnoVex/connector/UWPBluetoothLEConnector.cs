@@ -318,7 +318,7 @@ namespace AlnoVex.connector
         /// </summary>
         public override bool setSpeed(int speed)
         {
-
+            int previous = getSpeed();
             if (base.setSpeed(speed))
             {
                 if (writeCharacteristic == null) return false;
@@ -347,6 +347,8 @@ namespace AlnoVex.connector
                 catch (Exception exp)
                 {
                     Console.WriteLine("Could not set speed " + speed + " : " + exp.Message);
+                    // Not sent: the same speed may be tried again.
+                    base.setSpeed(previous);
                     return false;
                 }
 
