@@ -1,7 +1,7 @@
 // Stand-in for the Windows Bluetooth APIs (RFCOMM service of a paired device and GATT of an LE
-// device). Both lead to the TCP endpoint that BLUETOOTH_DEVICES names for the device (see Enumeration.cs): RFCOMM through
-// a StreamSocket, GATT as the DalbeTor service 0000abf0 whose characteristic 0000abf1 writes to the
-// connection and 0000abf2 notifies what arrives from it.
+// device). Both lead to the TCP endpoint that BLUETOOTH_DEVICES names for the device (see
+// Enumeration.cs): RFCOMM through a StreamSocket, GATT as the DalbeTor service 0000abf0 whose
+// characteristic 0000abf1 writes to the connection and 0000abf2 notifies what arrives from it.
 using System;
 using System.Collections.Generic;
 using System.IO;
