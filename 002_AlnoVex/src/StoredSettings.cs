@@ -1,3 +1,4 @@
+using AlnoVex.audio;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -38,25 +39,23 @@ namespace AlnoVex
         }
         Int32[] getLimits(bool upper)
         {
-            int defaultVal = upper ? 70 : 50;
+            int defaultVal = upper ? Sound.SOUND_UPPER_DEFAULT : Sound.SOUND_LOWER_DEFAULT;
             string unserialized;
             if (upper)
             {
-                defaultVal = 70;
                 unserialized = (string)storage["SoundUpperSetting"];
             }
             else
             {
-                defaultVal = 50;
                 unserialized = (string)storage["SoundLowerSetting"];
             }
             // Any count other than 18 falls back entirely to defaults (70 upper, 50 lower). Single
             // entries that cannot be parsed also get the default.
             string[] parts = unserialized.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             Int32[] limit;
-            if (parts.Length != 18)
+            if (parts.Length != Sound.NUM_FREQUENCY)
             {
-                limit = new Int32[18];
+                limit = new Int32[Sound.NUM_FREQUENCY];
                 for (int i = 0; i < limit.Length; i++)
                 {
                     limit[i] = defaultVal;

@@ -77,31 +77,31 @@ namespace WelviTor
                     this.refreshing = true;
                     // Splits drawWidth into 18 equal columns. With drawWidth 360 each column is 20
                     // px, and column i starts at i*20+15.
-                    int columnWidth = this.sound.drawWidth / 18;
+                    int columnWidth = this.sound.drawWidth / Sound.NUM_FREQUENCY;
                     g.DrawImage(this.backgroundBmp, 0, 0);
                     // Centres the slider images on the bar bottom, so a larger limit value draws
                     // the slider higher.
-                    int lowend = (this.sound.barHeight + 7) - (this.trackRed.Height / 2);
-                    for (int i = 0; i < 18; i++)
+                    int lowend = (this.sound.barHeight + Sound.DRAW_Y_OFF) - (this.trackRed.Height / 2);
+                    for (int i = 0; i < Sound.NUM_FREQUENCY; i++)
                     {
                         int vol = this.sound.meterDataCopy[i];
-                        int startX = (i * columnWidth) + 15;
+                        int startX = (i * columnWidth) + Sound.DRAW_X_OFF;
                         // The bar bottom sits at barHeight+7 and rises by vol pixels. With
                         // barHeight 100 and vol 40, the bottom is 107 and the top is 67.
-                        int talkBot = this.sound.barHeight + 7;
-                        int talkTop = talkBot - vol;
-                        this.dest.Location = new Point(startX, talkTop);
+                        int barBottom = this.sound.barHeight + Sound.DRAW_Y_OFF;
+                        int barTop = barBottom - vol;
+                        this.dest.Location = new Point(startX, barTop);
                         this.dest.Height = vol;
                         this.dest.Width = this.sound.barWidth;
                         // A negative level gives a negative height, so that column is skipped.
                         if ((this.dest.Height >= 0) && (this.dest.Width >= 0))
                         {
-                            g.DrawLine(Pens.Gray, startX, talkBot - 7, startX, 10);
-                            g.DrawLine(Pens.Gray, (startX + this.trackRed.Width) - 1, talkBot - 7, (startX + this.trackRed.Width) - 1, 10);
+                            g.DrawLine(Pens.Gray, startX, barBottom - Sound.DRAW_Y_OFF, startX, 10);
+                            g.DrawLine(Pens.Gray, (startX + this.trackRed.Width) - 1, barBottom - Sound.DRAW_Y_OFF, (startX + this.trackRed.Width) - 1, 10);
                             // The source strip comes from the bottom of the bar bitmap, so the bar
                             // shows its lower part as the level rises.
                             g.DrawImage(this.bar, dest, 0, this.sound.barHeight - vol, this.bar.Width, vol, GraphicsUnit.Pixel);
-                            g.DrawLine(Pens.Black, startX, talkTop, startX + this.trackRed.Width, talkTop);
+                            g.DrawLine(Pens.Black, startX, barTop, startX + this.trackRed.Width, barTop);
                             g.DrawImage(this.trackRed, startX, lowend - this.sound.selectorLimitHigh[i]);
                             g.DrawImage(this.trackGreen, startX, lowend - this.sound.selectorLimitLow[i]);
                         }

@@ -89,7 +89,7 @@ namespace AlnoVex.audio
             if (errorCode < 0){
                 return errorCode;
             }
-            int routers = PaWrapper.Pa_GetDeviceCount();
+            int deviceCount = PaWrapper.Pa_GetDeviceCount();
 
             List<PAMapper> devices = new List<PAMapper>();
             // pick counts the input devices listed before the default input, which gives the
@@ -97,7 +97,7 @@ namespace AlnoVex.audio
             int pick = 0;
             int defaultInput = PaWrapper.Pa_GetDefaultInputDevice();
             bool foundDefault = false;
-            for (int i = 0; i < routers; i++) {
+            for (int i = 0; i < deviceCount; i++) {
                 PaWrapper.PaDeviceInfo device = PaWrapper.Pa_GetDeviceInfo(i);
                 Console.WriteLine("Device: " + device.name);
                 
@@ -131,7 +131,7 @@ namespace AlnoVex.audio
             sampleBits = 16;
             // Bytes per frame, e.g. 2 channels × 2 bytes = 4, so a stereo buffer holds 1024 × 4 =
             // 4096 bytes.
-            nBlockAlign = (short)(paDevice.maxInputChannels * (sampleBits / 8));
+            nBlockAlign = paDevice.maxInputChannels * (sampleBits / 8);
             samples = new byte[SAMPLES * nBlockAlign];
             if (active) {
                 Start();
@@ -227,7 +227,7 @@ namespace AlnoVex.audio
                 // Read whatever sound is being played
                 ReadData();
 
-                int bars = 0;
+                int speed = 0;
                 int limitu, limitl;
                 double diff;
                 int bar;
@@ -235,7 +235,7 @@ namespace AlnoVex.audio
                 for (int i = 0; i < NUM_FREQUENCY; i++) {
                     // meterDataCopy holds peak levels: ReadData only raises them, and here they
                     // fall by 4 per tick.
-                    bar = (int)meterDataCopy[i];
+                    bar = meterDataCopy[i];
                     // Decay rate
                     if (bar > 0){
                         bar -= 4;
@@ -255,17 +255,17 @@ namespace AlnoVex.audio
                             diff = limitu - limitl;
                             iscaled = (int)((difx / diff) * (DRAW_X_OFF)); 
                             // The loudest band sets the speed, e.g. 5 and 8 give 8.
-                            bars = Math.Max(bars, iscaled);
+                            speed = Math.Max(speed, iscaled);
                         }else {
-                            bars = 15;
+                            speed = 15;
                         }
                     }
                 }
                 // The device speed is capped at the user's maximum vibration setting.
-                if (maxVib < bars){
-                    bars = maxVib;
+                if (maxVib < speed){
+                    speed = maxVib;
                 }
-                callBack.SetSpeed(bars);
+                callBack.SetSpeed(speed);
                 callBack.RefreshView();
 
             }
@@ -287,7 +287,7 @@ namespace AlnoVex.audio
                     Console.WriteLine("WRON|G FRAMES");
                 }
                 else if (input != IntPtr.Zero) {
-                    System.Runtime.InteropServices.Marshal.Copy(input, samples, 0, (int)Sound.SAMPLES * nBlockAlign);  
+                    System.Runtime.InteropServices.Marshal.Copy(input, samples, 0, Sound.SAMPLES * nBlockAlign);  
                 }
             }
             catch(Exception j)
@@ -308,7 +308,7 @@ namespace AlnoVex.audio
                 {
                     // The low byte comes first; the cast to short restores the sign of the 16-bit
                     // sample.
-                    int v = (int)samples[count];
+                    int v = samples[count];
                     count++;
                     if (sampleBits > 8)
                     {
