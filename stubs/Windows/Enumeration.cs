@@ -106,12 +106,6 @@ namespace Windows.Devices.Enumeration
     public enum DevicePairingProtectionLevel { Encryption = 2 }
 }
 
-namespace Windows.Devices.Radios
-{
-    // Named by a using in MainView only.
-    public enum RadioState { }
-}
-
 namespace Windows.Foundation
 {
     public delegate void TypedEventHandler<TSender, TResult>(TSender sender, TResult args);

@@ -14,7 +14,6 @@ using System.Net.Sockets;
 using System.IO;
 using System.Net;
 using System.Threading;
-using Windows.Devices.Radios;
 using Windows.Devices.Bluetooth.GenericAttributeProfile;
 using Windows.Storage.Streams;
 using AlnoVex.audio;
@@ -65,8 +64,7 @@ namespace WelviTor
             staticRef = this;
             SetComPortVisibility(false);
 
-            TimerCallback tcb = TimerCallbackMethod;
-            animationTimer = new System.Threading.Timer(tcb, this, -1, -1);
+            animationTimer = new System.Threading.Timer(TimerCallbackMethod, this, -1, -1);
             animationTimer.Change(50, 50);
         }
 
@@ -105,8 +103,7 @@ namespace WelviTor
                 gy = gHeight - h;
             }
 
-            byte currentSpeed = connectionManager.GetSpeed();
-            speedTicks[speedTicks.Length - 1] = currentSpeed;
+            speedTicks[speedTicks.Length - 1] = connectionManager.GetSpeed();
             h = speedTicks[speedTicks.Length - 1] * gHeight / 15;
             gp.AddLine(gx, gy, gx, gHeight - h);
             gx++;
@@ -225,14 +222,14 @@ namespace WelviTor
             flashWait.BeginInvoke(new SequenceCloseFlashWaitCallback(sequenceCloseFlashWait));
         }
         public delegate void SequenceCloseFlashWaitCallback();
-        public void incrementProgressEcecute()
+        public void incrementProgressExecute()
         {
             flashWait.increment();
         }
         public void IncrementProgress()
         {
             if (flashWait.Visible)
-                flashWait.BeginInvoke(new incrementProgressCallback(incrementProgressEcecute));
+                flashWait.BeginInvoke(new incrementProgressCallback(incrementProgressExecute));
         }
         public delegate void incrementProgressCallback();
         private void beendenToolStripMenuItem_Click(object sender, EventArgs e)
@@ -482,7 +479,7 @@ namespace WelviTor
 
                 try
                 {
-                    await LoadConnetion(dev.Id);
+                    await LoadConnection(dev.Id);
                 }
                 catch (Exception ex)
                 {
@@ -491,9 +488,9 @@ namespace WelviTor
             }
         }
 
-        async Task<bool> LoadConnetion(string adress)
+        async Task<bool> LoadConnection(string address)
         {
-            var info = await DeviceInformation.CreateFromIdAsync(adress);
+            var info = await DeviceInformation.CreateFromIdAsync(address);
             //check which connection it would be 
             Connector connection = null;
             if(info.Id.StartsWith("BluetoothLE#"))
@@ -541,11 +538,10 @@ namespace WelviTor
         {
             try
             {
-                string adress = StoredSettings.INSTANCE.BluetoothDevice;
-                int type = StoredSettings.INSTANCE.BluetoothType;
-                if(!String.IsNullOrEmpty(adress))
+                string address = StoredSettings.INSTANCE.BluetoothDevice;
+                if(!String.IsNullOrEmpty(address))
                 {
-                    await LoadConnetion(adress);
+                    await LoadConnection(address);
                 }
             }
             catch (Exception ex)

@@ -38,8 +38,7 @@ namespace WelviTor
             // reflection sets it on the draw panel to stop flicker from the Invalidate calls
             // during mouse drags.
             this.SetStyle(ControlStyles.OptimizedDoubleBuffer, true);    
-            Type tp = typeof(Panel);
-            tp.InvokeMember("DoubleBuffered", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.SetProperty, null, this.sequenceDrawPanel, new object[] { true });            
+            typeof(Panel).InvokeMember("DoubleBuffered", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.SetProperty, null, this.sequenceDrawPanel, new object[] { true });            
         }
 
         /// <summary>
@@ -60,7 +59,6 @@ namespace WelviTor
 
         private void manualTrack_ValueChanged(object sender, EventArgs e)
         {
-            bool enabled = this.running;
             
         }
 
