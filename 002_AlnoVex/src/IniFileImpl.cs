@@ -37,9 +37,8 @@ namespace AlnoVex
         {
             StreamReader sReader = new StreamReader(fname);
             String line = sReader.ReadLine();
-            // Trim() returns a new string that is discarded here, so lines are matched untrimmed.
-            // A section header must start at column 0. An empty file has no first line.
-            line?.Trim();
+            // Lines are matched untrimmed, so a section header must start at column 0. An empty
+            // file has no first line.
             // The loop ends when no line is left, so a header on the last line is read too. Each
             // section reader consumes its own lines and returns the next header line, or null.
             while (line != null)
@@ -52,8 +51,6 @@ namespace AlnoVex
                 }
                 else
                     line = sReader.ReadLine();
-                if (line != null)
-                    line.Trim();
             }
             sReader.Close();
         }

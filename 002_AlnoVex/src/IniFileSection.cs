@@ -28,7 +28,6 @@ namespace AlnoVex
                 String line = reader.ReadLine();
                 if (line != null)
                 {
-                    line.Trim();
                     if (line.StartsWith("["))
                     {
                         return line;

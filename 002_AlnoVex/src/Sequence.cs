@@ -82,7 +82,6 @@ namespace AlnoVex
                     {
                         if (byte.TryParse(parts[i], System.Globalization.NumberStyles.HexNumber, null, out element))
                         {
-                            element = byte.Parse(parts[i], System.Globalization.NumberStyles.HexNumber);
                             int dur = element & 0x0f;
                             int speed = (element >> 4) & 0x0f;
                             Console.WriteLine("Part : " + dur + " " + speed);
