@@ -177,52 +177,42 @@ namespace AlnoVex.connector
         {
             Console.WriteLine("Pairing...");
 
+            try
             {
-                try
+                Console.WriteLine("Pairing and connection successfull");
+                var pairing = di.Pairing;
+                // Pairing is attempted only for devices that are not yet paired,
+                // and its result is not checked; service lookup follows either
+                // way. The device asks for its PIN, which the handler provides.
+                if (!pairing.IsPaired)
                 {
-                    {
-                        Console.WriteLine("Pairing and connection successfull");
-                        {
-                            {
-                                var a = di.Pairing;
-                                // Pairing is attempted only for devices that are not yet paired,
-                                // and its result is not checked; service lookup follows either
-                                // way. The device asks for its PIN, which the handler provides.
-                                if (!a.IsPaired)
-                                {
-                                    a.Custom.PairingRequested += PairingRequestedHandler;
-                                    var result = await a.Custom.PairAsync(Windows.Devices.Enumeration.DevicePairingKinds.ProvidePin, Windows.Devices.Enumeration.DevicePairingProtectionLevel.Encryption);
-                                    a.Custom.PairingRequested -= PairingRequestedHandler;
-                                }
-
-                                var RemoteService = await RfcommDeviceService.FromIdAsync(di.Id);
-
-                                comService = RemoteService;
-                            }
-                        }
-                    }
-                }
-        catch (Exception ex)
-        {
-            lock (this)
-            {
-                Close();
-                socket?.Dispose();
-                if (ex.HResult == unchecked((int)0x80004005))
-                {
-                    // This HRESULT is escalated to the caller instead of being reported as false.
-                    throw new Exception("Error code: 0x80004005: Please restart app and restart device.");
-
+                    pairing.Custom.PairingRequested += PairingRequestedHandler;
+                    await pairing.Custom.PairAsync(Windows.Devices.Enumeration.DevicePairingKinds.ProvidePin, Windows.Devices.Enumeration.DevicePairingProtectionLevel.Encryption);
+                    pairing.Custom.PairingRequested -= PairingRequestedHandler;
                 }
 
-                return false;
+                comService = await RfcommDeviceService.FromIdAsync(di.Id);
             }
-        }
+            catch (Exception ex)
+            {
+                lock (this)
+                {
+                    Close();
+                    socket?.Dispose();
+                    if (ex.HResult == unchecked((int)0x80004005))
+                    {
+                        // This HRESULT is escalated to the caller instead of being reported as false.
+                        throw new Exception("Error code: 0x80004005: Please restart app and restart device.");
+
+                    }
+
+                    return false;
+                }
+            }
 
 
-        // Always returns false, including on success; callers ignore the value.
-        return false;
-    }
+            // Always returns false, including on success; callers ignore the value.
+            return false;
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace AlnoVex.connector
         /// Service and characteristic UUIDs are matched by prefix against the lowercase string form
         /// of the Uuid, so these must stay lowercase and be leading parts of the full UUID.
         /// </summary>
-        private string serivce_guid = "0000abf0";
+        private string service_guid = "0000abf0";
         private string char_guid_data_rec = "0000abf1";
         private string char_guid_data_notif = "0000abf2";
 
@@ -56,7 +56,7 @@ namespace AlnoVex.connector
                 readCharacteristic.ValueChanged -= Characteristic_ValueChanged;
                 subscribedForNotifications = false;
                 // Clear the CCCD on the remote device so it stops sending notifications
-                var result = await readCharacteristic.WriteClientCharacteristicConfigurationDescriptorAsync(
+                await readCharacteristic.WriteClientCharacteristicConfigurationDescriptorAsync(
                         GattClientCharacteristicConfigurationDescriptorValue.None);
             }
             // Always reports true, even when the CCCD write fails, so callers cannot tell whether
@@ -98,7 +98,7 @@ namespace AlnoVex.connector
 
             // Drops any earlier notification subscription before a new device object replaces the
             // old one.
-            var status = await ClearBluetoothLEDeviceAsync();
+            await ClearBluetoothLEDeviceAsync();
             bluetoothLeDevice?.Dispose();
 
             try
@@ -127,7 +127,7 @@ namespace AlnoVex.connector
 
                         // If several services match the prefix, later matches overwrite the
                         // characteristics picked from earlier ones.
-                        if (service.Uuid.ToString().StartsWith(serivce_guid))
+                        if (service.Uuid.ToString().StartsWith(service_guid))
                         {
 
                             IReadOnlyList<GattCharacteristic> characteristics = null;
@@ -177,11 +177,9 @@ namespace AlnoVex.connector
 
                             }
 
-                            GattClientCharacteristicConfigurationDescriptorValue cccdValue = GattClientCharacteristicConfigurationDescriptorValue.None;
-                            cccdValue = GattClientCharacteristicConfigurationDescriptorValue.Notify;
                             try
                             {
-                                var notify_res = await readCharacteristic.WriteClientCharacteristicConfigurationDescriptorAsync(cccdValue);
+                                var notify_res = await readCharacteristic.WriteClientCharacteristicConfigurationDescriptorAsync(GattClientCharacteristicConfigurationDescriptorValue.Notify);
                                 if (notify_res == GattCommunicationStatus.Success)
                                 {
                                     AddValueChangedHandler();
